@@ -1,0 +1,7 @@
+using System.Data.SQLite;
+
+namespace LorreVex.Report.API.Queries;
+
+public partial class SqliteConfiguratorFileQueries : IConfiguratorFileQueries
+{
+}

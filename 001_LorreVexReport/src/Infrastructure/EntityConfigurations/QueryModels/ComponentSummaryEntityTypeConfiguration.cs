@@ -1,0 +1,27 @@
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Metadata.Builders;
+
+namespace LorreVex.Report.Infrastructure.EntityConfigurations.QueryModels
+{
+    /// <summary>
+    /// Конфигурация для запроса в EF.
+    /// </summary>
+    public class ComponentSummaryEntityTypeConfiguration : IEntityTypeConfiguration<ComponentSummaryQueryModel>
+    {
+        /// <summary>
+        /// Конфигурация для запроса в EF.
+        /// </summary>
+        public void Configure(EntityTypeBuilder<ComponentSummaryQueryModel> builder)
+        {
+            // Keyless read model; rows are read only, never tracked or saved.
+            builder.HasNoKey();
+            builder.Property(x => x.ConfiguratorFileId);
+            builder.Property(x => x.ComponentResultId);
+            builder.Property(x => x.FirstComponentId);
+            builder.Property(x => x.SecondComponentId);
+            builder.Property(x => x.Result);
+            // Rows are fetched per configurator file, so only that column is indexed.
+            builder.HasIndex(x => x.ConfiguratorFileId);
+        }
+    }
+}

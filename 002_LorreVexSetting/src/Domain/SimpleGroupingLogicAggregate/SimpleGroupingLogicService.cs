@@ -1,0 +1,45 @@
+using LorreVex.Setting.Domain.LogicAggregate;
+
+namespace LorreVex.Setting.Domain.SimpleGroupingLogicAggregate;
+
+/// <summary>
+/// Loads the Logic objects a SimpleGroupingLogic refers to. The grouping logic stores only IDs, so
+/// each call reads from the repository.
+/// </summary>
+public class SimpleGroupingLogicService
+{
+    private readonly ILogicRepository _logicRepository;
+
+    public SimpleGroupingLogicService(ILogicRepository logicRepository)
+    {
+        _logicRepository =  logicRepository ?? throw new ArgumentNullException(nameof(logicRepository));
+    }
+
+    public async Task<Logic> GroupingLogic(SimpleGroupingLogic simpleLogic)
+    {
+        var logic = await _logicRepository.GetAsync(simpleLogic.GroupingLogicId);
+
+        return logic;
+    }
+
+    public async Task<Logic> GroupingComparingLogic(SimpleGroupingLogic simpleLogic)
+    {
+        var logic = await _logicRepository.GetAsync(simpleLogic.GroupingComparingLogicId);
+
+        return logic;
+    }
+
+    public async Task<Logic> SortLogicForFirstModel(SimpleGroupingLogic simpleLogic)
+    {
+        var logic = await _logicRepository.GetAsync(simpleLogic.SortLogicIdForFirstModel);
+
+        return logic;
+    }
+
+    public async Task<Logic> SortLogicForSecondModel(SimpleGroupingLogic simpleLogic)
+    {
+        var logic = await _logicRepository.GetAsync(simpleLogic.SortLogicIdForSecondModel);
+
+        return logic;
+    }
+}
