@@ -1,4 +1,4 @@
-using LorreVex.Report.API.DTO;
+using ProjectFileMetadata = LorreVex.Report.API.DTO.ProjectFileMetadata;
 using LorreVex.Report.Domain.Compare.BrepAttrResultAggregate;
 using LorreVex.Report.Domain.Compare.ComponentResultAggregate;
 using LorreVex.Report.Domain.Compare.ElementResultAggregate;
@@ -1033,9 +1033,9 @@ namespace LorreVex.Report.API.Application
         {
             var geomDiffResult = new GeomDiffResult(
                 configuratorFile: configuratorFile,
-                componentPair: cache.GetComponentPair(data.ComponentPairFirstEnfid),
-                geomDiffType: data.GeomDiffType,
-                geomDiffId: data.GeomDiffId,
+                owner: cache.GetComponentPair(data.ComponentPairFirstEnfid),
+                diffType: data.GeomDiffType,
+                diffId: data.GeomDiffId,
                 firstProperty: CreateGeomDiffResultProperty(data.FirstProperty),
                 secondProperty: CreateGeomDiffResultProperty(data.SecondProperty),
                 commonProperty: CreateGeomDiffResultCommonProperty(data.CommonProperty)

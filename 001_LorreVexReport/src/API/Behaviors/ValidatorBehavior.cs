@@ -2,7 +2,6 @@ using MediatR;
 using Microsoft.Extensions.Logging;
 using LorreVex.Report.Domain.Exceptions;
 using FluentValidation;
-using static LorreVex.Report.API.Application.ValidationMessage;
 using LorreVex.Share.API.Behaviors;
 
 namespace LorreVex.Report.API.Behaviors

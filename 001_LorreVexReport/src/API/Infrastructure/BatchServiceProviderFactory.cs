@@ -4,7 +4,6 @@ using Autofac.Extensions.DependencyInjection;
 using LorreVex.Report.API.Infrastructure.AutofacModules;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
-using RegulationContext = LorreVex.Report.API.Infrastructure.RegulationContext;
 
 namespace LorreVex.Report.API.Infrastructure
 {

@@ -1,5 +1,6 @@
 using LorreVex.Report.API.Application;
 using LorreVex.Report.API.DTO;
+using DraftRevision = LorreVex.Report.API.DTO.DraftRevision;
 using System.Data.Common;
 
 namespace LorreVex.Report.API.Queries;

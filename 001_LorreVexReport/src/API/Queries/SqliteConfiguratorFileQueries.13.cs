@@ -1,5 +1,6 @@
 using LorreVex.Report.API.Application;
 using LorreVex.Report.API.DTO;
+using DraftRevision = LorreVex.Report.API.DTO.DraftRevision;
 using LorreVex.Share.API.Queries;
 using Dapper;
 using System;
@@ -10,7 +11,7 @@ using System.Threading.Tasks;
 
 namespace LorreVex.Report.API.Queries
 {
-    public class SqliteConfiguratorFileQueries : IConfiguratorFileQueries
+    public partial class SqliteConfiguratorFileQueries : IConfiguratorFileQueries
     {
         /// <summary>
         /// Returns an empty list when the element has no properties or does not exist. The two

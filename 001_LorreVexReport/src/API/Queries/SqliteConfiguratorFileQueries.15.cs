@@ -12,7 +12,7 @@ namespace LorreVex.Report.API.Queries
     /// Reads the stored facts of one configurator file for reports: its two CAD models, its
     /// execution properties and its ordered validation settings.
     /// </summary>
-    public class SqliteConfiguratorFileQueries : IConfiguratorFileQueries
+    public partial class SqliteConfiguratorFileQueries : IConfiguratorFileQueries
     {
         /// <summary>
         ///   Holt die Referenzdaten

@@ -1,6 +1,5 @@
 using LorreVex.Report.API.DTO;
 using LorreVex.Share.API.Queries;
-using LorreVex.Share.Model.DTO;
 using Dapper;
 using Microsoft.Data.Sqlite;
 using System;

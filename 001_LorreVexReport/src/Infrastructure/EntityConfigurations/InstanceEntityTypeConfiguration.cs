@@ -4,6 +4,7 @@ using System.Linq;
 using LorreVex.Report.Domain.ComparableModel.InstanceAggregate;
 using LorreVex.Report.Domain.Type;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.ChangeTracking;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
 using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 
@@ -66,6 +67,18 @@ namespace LorreVex.Report.Infrastructure.EntityConfigurations
             }
             // A malformed id makes Guid.Parse throw, so loading the row fails.
             return data.Split(" ").Select(y => Guid.Parse(y)).ToList();
+        }
+    }
+    /// <summary>
+    /// Compares child id lists element by element, so that EF notices a change inside the list.
+    /// </summary>
+    internal class ChildInstanceIdValueCompare : ValueComparer<List<Guid>>
+    {
+        public ChildInstanceIdValueCompare()
+            : base((a, b) => a == null ? b == null : b != null && a.SequenceEqual(b),
+                   x => x.Aggregate(17, (hash, v) => hash * 31 + v.GetHashCode()),
+                   x => x.ToList())
+        {
         }
     }
 }

@@ -9,6 +9,8 @@ using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 
 namespace LorreVex.Report.Infrastructure.Migrations
 {
+    [DbContext(typeof(ReportContext))]
+    [Migration("20230301000000_InitialCreate")]
     partial class InitialCreate
     {
         /// <inheritdoc />

@@ -62,9 +62,9 @@ namespace LorreVex.Setting.API.Controllers
         [ProducesResponseType(404)]
         public async Task<ActionResult> GetPropertiesByType(string typeKey)
         {
-            // Unlike GetElementType, this filter is handed to EF Core for translation, so
-            // Key.Value must be mappable to a column or the query fails at runtime.
-            var elementType = await _context.ElementTypes.SingleOrDefaultAsync(x => x.Key.Value == typeKey);
+            // As in GetElementType, the key comparison on Key.Value runs in .NET, since EF Core
+            // cannot translate it to SQL.
+            var elementType = (await _context.ElementTypes.ToArrayAsync()).SingleOrDefault(x => x.Key.Value == typeKey);
             if (elementType == null)
             {
                 return NotFound();

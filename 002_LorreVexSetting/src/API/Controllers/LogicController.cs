@@ -5,6 +5,7 @@ using LorreVex.Share.Domain;
 using MediatR;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
+using Logic = LorreVex.Setting.API.DTO.Logic;
 
 namespace LorreVex.Setting.API.Controllers
 {

@@ -16,3 +16,14 @@ public class DraftRevision
 		Revision = revision;
 	}
 }
+
+public static class DraftRevisionExtensions
+{
+	/// <summary>
+	/// A null revision means the draft's current revision.
+	/// </summary>
+	public static DraftRevision ToDraftRevision(this Domain.DraftAggregate.Draft draft, int? revision)
+	{
+		return new DraftRevision(draft.Id, revision ?? draft.Revision);
+	}
+}

@@ -210,7 +210,7 @@ namespace LorreVex.Setting.API.Infrastructure
         /// seeded database is not completed.
         /// </summary>
         public void Seed(SettingContext context, IServiceProvider services,
-            IWebHostEnvironment env, string templateDir, ILogger<SettingContextSeed> logger)
+            IWebHostEnvironment env, string templateDir, ILogger<SettingContextSeed> logger = null)
         {
             // An existing Logics row skips seeding entirely; SimpleGroupingLogics is not checked.
             if (context.Logics.Any())
@@ -218,7 +218,7 @@ namespace LorreVex.Setting.API.Infrastructure
                 return;
             }
             // load preset_logic.json
-            using (var fileReader = new System.IO.StreamReader($"{templateDir}\\preset_logic.json", System.Text.Encoding.GetEncoding("utf-8")))
+            using (var fileReader = new System.IO.StreamReader(System.IO.Path.Combine(templateDir, "preset_logic.json"), System.Text.Encoding.GetEncoding("utf-8")))
             {
                 var txt = fileReader.ReadToEnd();
                 var presetLogicElements = JsonConvert.DeserializeObject<List<PresetLogicElement>>(txt);
@@ -240,7 +240,7 @@ namespace LorreVex.Setting.API.Infrastructure
                 context.SaveChangesAsync().Wait();
             }
             // load simple_grouping_logic.json
-            using (var fileReader = new System.IO.StreamReader($"{templateDir}\\simple_grouping_logic.json", System.Text.Encoding.GetEncoding("utf-8")))
+            using (var fileReader = new System.IO.StreamReader(System.IO.Path.Combine(templateDir, "simple_grouping_logic.json"), System.Text.Encoding.GetEncoding("utf-8")))
             {
                 var txt = fileReader.ReadToEnd();
                 var simpleGroupingLogicElements = JsonConvert.DeserializeObject<List<SimpleGroupingLogicElement>>(txt);

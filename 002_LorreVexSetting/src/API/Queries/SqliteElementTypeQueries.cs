@@ -6,6 +6,8 @@ using LorreVex.Share.API.Queries;
 using LorreVex.Share.Domain;
 using QueryData = System.Collections.Generic.IEnumerable<dynamic>;
 using ValueType = LorreVex.Setting.Domain.ElementTypeAggregate.ValueType;
+using ElementType = LorreVex.Setting.API.DTO.ElementType;
+using Property = LorreVex.Setting.API.DTO.Property;
 
 namespace LorreVex.Setting.API.Queries
 {

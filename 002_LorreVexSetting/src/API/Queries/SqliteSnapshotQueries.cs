@@ -46,10 +46,10 @@ public class SqliteSnapshotQueries : ISnapshotQueries
         // and layout or the lookup finds nothing.
         var snapshotSource = await dbConnection.QueryAsync(sql, new
         {
-            DraftId = draftId.ToString().ToUpper(),
-            Revision = (revision ?? 0),
-            ElementType = elementType,
-            Property = property,
+            draftId = draftId.ToString().ToUpper(),
+            revision = (revision ?? 0),
+            typeKey = elementType,
+            propertyKey = property,
         });
 
         // When no row matches, the result is null rather than an exception, so callers must treat
@@ -79,9 +79,9 @@ public class SqliteSnapshotQueries : ISnapshotQueries
 
         var snapshotSource = await dbConnection.QueryAsync(sql, new
         {
-            DraftId = draftId.ToString().ToUpper(),
-            Revision = (revision ?? 0),
-            ElementType = elementType,
+            draftId = draftId.ToString().ToUpper(),
+            revision = (revision ?? 0),
+            typeKey = elementType,
         });
 
         if ((snapshotSource is not null) && (snapshotSource.Any()))
@@ -106,9 +106,9 @@ public class SqliteSnapshotQueries : ISnapshotQueries
 
         var snapshotSource = await dbConnection.QueryAsync(sql, new
         {
-            DraftId = draftId.ToString().ToUpper(),
-            Revision = (revision ?? 0),
-            ElementType = elementType,
+            draftId = draftId.ToString().ToUpper(),
+            revision = (revision ?? 0),
+            typeKey = elementType,
         });
 
         if ((snapshotSource is not null) && (snapshotSource.Any()))
@@ -131,10 +131,10 @@ public class SqliteSnapshotQueries : ISnapshotQueries
 
         var snapshotSource = await dbConnection.QueryAsync(sql, new
         {
-            DraftId = draftId.ToString().ToUpper(),
-            Revision = (revision ?? 0),
-            ElementType = elementType,
-            Property = property,
+            draftId = draftId.ToString().ToUpper(),
+            revision = (revision ?? 0),
+            typeKey = elementType,
+            propertyKey = property,
         });
 
         if ((snapshotSource is not null) && (snapshotSource.Any()))
@@ -157,10 +157,10 @@ public class SqliteSnapshotQueries : ISnapshotQueries
 
         var snapshotSource = await dbConnection.QueryAsync(sql, new
         {
-            DraftId = draftId.ToString().ToUpper(),
-            Revision = (revision ?? 0),
-            ElementType = elementType,
-            Property = property,
+            draftId = draftId.ToString().ToUpper(),
+            revision = (revision ?? 0),
+            typeKey = elementType,
+            propertyKey = property,
         });
 
         if ((snapshotSource is not null) && (snapshotSource.Any()))
@@ -183,10 +183,10 @@ public class SqliteSnapshotQueries : ISnapshotQueries
 
         var snapshotSource = await dbConnection.QueryAsync(sql, new
         {
-            DraftId = draftId.ToString().ToUpper(),
-            Revision = (revision ?? 0),
-            ElementType = elementType,
-            Property = property,
+            draftId = draftId.ToString().ToUpper(),
+            revision = (revision ?? 0),
+            typeKey = elementType,
+            propertyKey = property,
         });
 
         if ((snapshotSource is not null) && (snapshotSource.Any()))
@@ -211,9 +211,9 @@ public class SqliteSnapshotQueries : ISnapshotQueries
 
         var snapshotSource = await dbConnection.QueryAsync(sql, new
         {
-            DraftId = draftId.ToString().ToUpper(),
-            Revision = (revision ?? 0),
-            ElementType = elementType,
+            draftId = draftId.ToString().ToUpper(),
+            revision = (revision ?? 0),
+            typeKey = elementType,
         });
 
         // The result is an empty list, never null, when no rows match; each row's Snapshot column
@@ -240,8 +240,8 @@ public class SqliteSnapshotQueries : ISnapshotQueries
 
         var snapshotSource = await dbConnection.QueryAsync(sql, new
         {
-            DraftId = draftId.ToString().ToUpper(),
-            Revision = (revision ?? 0),
+            draftId = draftId.ToString().ToUpper(),
+            revision = (revision ?? 0),
         });
 
         var result = new List<ElementExtractionSetting.Snapshot>();
@@ -264,8 +264,8 @@ public class SqliteSnapshotQueries : ISnapshotQueries
 
         var snapshotSource = await dbConnection.QueryAsync(sql, new
         {
-            DraftId = draftId.ToString().ToUpper(),
-            Revision = (revision ?? 0),
+            draftId = draftId.ToString().ToUpper(),
+            revision = (revision ?? 0),
         });
 
         var result = new List<ElementTypeSetting.Snapshot>();
@@ -288,9 +288,9 @@ public class SqliteSnapshotQueries : ISnapshotQueries
 
         var snapshotSource = await dbConnection.QueryAsync(sql, new
         {
-            DraftId = draftId.ToString().ToUpper(),
-            Revision = (revision ?? 0),
-            ElementType = elementType,
+            draftId = draftId.ToString().ToUpper(),
+            revision = (revision ?? 0),
+            typeKey = elementType,
         });
 
         var result = new List<GroupingSetting.Snapshot>();
@@ -313,9 +313,9 @@ public class SqliteSnapshotQueries : ISnapshotQueries
 
         var snapshotSource = await dbConnection.QueryAsync(sql, new
         {
-            DraftId = draftId.ToString().ToUpper(),
-            Revision = (revision ?? 0),
-            ElementType = elementType,
+            draftId = draftId.ToString().ToUpper(),
+            revision = (revision ?? 0),
+            typeKey = elementType,
         });
 
         var result = new List<MappingSetting.Snapshot>();
@@ -338,9 +338,9 @@ public class SqliteSnapshotQueries : ISnapshotQueries
 
         var snapshotSource = await dbConnection.QueryAsync(sql, new
         {
-            DraftId = draftId.ToString().ToUpper(),
-            Revision = (revision ?? 0),
-            ElementType = elementType,
+            draftId = draftId.ToString().ToUpper(),
+            revision = (revision ?? 0),
+            typeKey = elementType,
         });
 
         var result = new List<PropertyExtractionSetting.Snapshot>();
@@ -365,8 +365,8 @@ public class SqliteSnapshotQueries : ISnapshotQueries
 
         var snapshotSource = await dbConnection.QueryAsync(sql, new
         {
-            DraftId = draftId.ToString().ToUpper(),
-            Revision = (revision ?? 0),
+            draftId = draftId.ToString().ToUpper(),
+            revision = (revision ?? 0),
         });
 
         var result = new List<CategoryComparisonFilter.Snapshot>();

@@ -1,4 +1,3 @@
-using LorreVex.Setting.Domain.AliasAggregate;
 using LorreVex.Setting.Domain.DomainEvent;
 using LorreVex.Setting.Domain.DraftAggregate;
 using MediatR;

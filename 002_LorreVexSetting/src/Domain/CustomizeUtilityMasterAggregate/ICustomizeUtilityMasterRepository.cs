@@ -1,4 +1,3 @@
-using LorreVex.Setting.Domain.MasterEvent;
 using LorreVex.Share.Domain;
 
 namespace LorreVex.Setting.Domain.CustomizeUtilityMasterAggregate;

@@ -84,7 +84,7 @@ namespace LorreVex.Setting.Domain.DraftAggregate
         /// Null arguments leave the matching field unchanged; no event is raised and no check is
         /// made, so the caller must pass a consistent pair.
         /// </summary>
-        public void UndoRedo(DraftState state, int? revision)
+        public void UndoRedo(DraftState state = null, int? revision = null)
         {
             if (state is not null)
             {

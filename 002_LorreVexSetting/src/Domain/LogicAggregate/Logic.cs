@@ -1,6 +1,7 @@
 using System.Text.RegularExpressions;
 using LorreVex.Setting.Domain.Common;
 using LorreVex.Setting.Domain.ElementTypeAggregate;
+using ValueType = LorreVex.Setting.Domain.ElementTypeAggregate.ValueType;
 using LorreVex.Setting.Domain.Exceptions;
 using LorreVex.Share.Domain;
 
@@ -172,8 +173,8 @@ public class Logic : Entity, IAggregateRoot
     /// looked up by ParameterName; names not found fall back to the parameter's own serialization.
     /// </summary>
     public SerializedLogic Serialize(
-        IEnumerable<(string Name, string? Value)>? parameters,
-        bool separateTolerance,
+        IEnumerable<(string Name, string? Value)>? parameters = null,
+        bool separateTolerance = false,
         bool forceSerializeDefaultLogic = false)
     {
         var serializedParameters = Parameters.OrderBy(x => x.Order)

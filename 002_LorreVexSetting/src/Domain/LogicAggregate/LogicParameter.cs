@@ -1,5 +1,6 @@
 using LorreVex.Setting.Domain.Common;
 using LorreVex.Setting.Domain.ElementTypeAggregate;
+using ValueType = LorreVex.Setting.Domain.ElementTypeAggregate.ValueType;
 using LorreVex.Share.Domain;
 
 namespace LorreVex.Setting.Domain.LogicAggregate;

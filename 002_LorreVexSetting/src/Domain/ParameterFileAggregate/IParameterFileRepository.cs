@@ -1,7 +1,6 @@
 using LorreVex.Setting.Domain.Common;
 using LorreVex.Setting.Domain.DomainEvent;
 using LorreVex.Setting.Domain.DraftAggregate;
-using LorreVex.Setting.Domain.Utils;
 using LorreVex.Share.Domain;
 using Jil;
 using System.Text.Json.Serialization;

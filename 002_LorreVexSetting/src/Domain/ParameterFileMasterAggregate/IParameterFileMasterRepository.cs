@@ -1,4 +1,3 @@
-using LorreVex.Setting.Domain.MasterEvent;
 using LorreVex.Share.Domain;
 using MediatR;
 using System.Runtime.CompilerServices;

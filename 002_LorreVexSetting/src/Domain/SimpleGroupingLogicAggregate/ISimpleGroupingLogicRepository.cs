@@ -1,6 +1,4 @@
 using LorreVex.Setting.Domain.ElementTypeAggregate;
-using LorreVex.Setting.Domain.MasterEvent;
-using LorreVex.Setting.Domain.Utils;
 using LorreVex.Share.Domain;
 using MediatR;
 using Newtonsoft.Json;

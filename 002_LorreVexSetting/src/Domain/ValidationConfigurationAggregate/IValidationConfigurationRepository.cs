@@ -1,6 +1,5 @@
 using LorreVex.Setting.Domain.DomainEvent;
 using LorreVex.Setting.Domain.DraftAggregate;
-using LorreVex.Setting.Domain.Utils;
 using LorreVex.Share.Domain;
 
 namespace LorreVex.Setting.Domain.ValidationConfigurationAggregate

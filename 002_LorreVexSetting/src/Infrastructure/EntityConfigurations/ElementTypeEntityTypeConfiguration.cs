@@ -1,7 +1,9 @@
 using LorreVex.Setting.Domain.ElementTypeAggregate;
+using ValueType = LorreVex.Setting.Domain.ElementTypeAggregate.ValueType;
 using LorreVex.Share.Utils.ValueConverter;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
+using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 
 namespace LorreVex.Setting.Infrastructure.EntityConfigurations
 {
@@ -34,6 +36,22 @@ namespace LorreVex.Setting.Infrastructure.EntityConfigurations
                 ownershipBuilder.Property(x => x.Description);
                 ownershipBuilder.Property(x => x.Index).IsRequired();
             });
+        }
+    }
+
+    internal class TypeKeyValueConverter : ValueConverter<TypeKey, string>
+    {
+        public TypeKeyValueConverter()
+            : base(x => x.Value, x => new TypeKey(x))
+        {
+        }
+    }
+
+    internal class PropertyKeyValueConverter : ValueConverter<PropertyKey, string>
+    {
+        public PropertyKeyValueConverter()
+            : base(x => x.Value, x => new PropertyKey(x))
+        {
         }
     }
 }

@@ -1,5 +1,6 @@
 using LorreVex.Share.Utils.ValueConverter;
 using LorreVex.Setting.Domain.ElementTypeAggregate;
+using ValueType = LorreVex.Setting.Domain.ElementTypeAggregate.ValueType;
 using LorreVex.Setting.Domain.LogicAggregate;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;

@@ -1,4 +1,5 @@
 using LorreVex.Setting.Domain.ElementTypeAggregate;
+using ValueType = LorreVex.Setting.Domain.ElementTypeAggregate.ValueType;
 using LorreVex.Setting.Domain.SimpleGroupingLogicAggregate;
 using LorreVex.Share.Utils.ValueConverter;
 using Microsoft.EntityFrameworkCore;

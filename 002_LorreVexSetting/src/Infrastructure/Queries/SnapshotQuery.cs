@@ -31,7 +31,7 @@ namespace LorreVex.Setting.Infrastructure.Queries
             return $"snapshot.[Revision] <= {(specifyRevision ? "@revision" : "draft.[Revision] + 1")}";
         }
 
-        public static string MakeFindElementSettingSnapshotQueryString(TargetElementSetting target, bool specifyRevision)
+        public static string MakeFindElementSettingSnapshotQueryString(TargetElementSetting target, bool specifyRevision = false)
         {
             // The table and key column names are spliced into the SQL text, so they come only from
             // these fixed literals; the draft, type and revision values are passed as parameters.
@@ -85,7 +85,7 @@ namespace LorreVex.Setting.Infrastructure.Queries
         /// <summary>
         /// Same ranking as the element query, narrowed further to one property of one element type.
         /// </summary>
-        public static string MakeFindPropertySettingSnapshotQueryString(TargetPropertySetting target, bool specifyRevision)
+        public static string MakeFindPropertySettingSnapshotQueryString(TargetPropertySetting target, bool specifyRevision = false)
         {
             var settingVersionTable = target == TargetPropertySetting.Extraction ? "ExtractionSettingVersions" : "ValidationSettingVersions";
             var masterKethName = target == TargetPropertySetting.Extraction ? "ExtractionSettingMasterId" : "ValidationSettingMasterId";
@@ -136,7 +136,7 @@ namespace LorreVex.Setting.Infrastructure.Queries
         /// Unique key settings exist only on the validation side, so the version table and master
         /// key are fixed to validation.
         /// </summary>
-        public static string MakeFindUniqueKeySnapshotQueryString(TargetUniqueKeySetting target, bool specifyRevision)
+        public static string MakeFindUniqueKeySnapshotQueryString(TargetUniqueKeySetting target, bool specifyRevision = false)
         {
             var settingVersionTable = "ValidationSettingVersions";
             var masterKethName = "ValidationSettingMasterId";

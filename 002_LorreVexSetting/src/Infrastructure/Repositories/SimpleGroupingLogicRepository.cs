@@ -1,6 +1,7 @@
 using System.Linq;
 using LorreVex.Setting.Domain;
 using LorreVex.Setting.Domain.ElementTypeAggregate;
+using ValueType = LorreVex.Setting.Domain.ElementTypeAggregate.ValueType;
 using LorreVex.Setting.Domain.SimpleGroupingLogicAggregate;
 using LorreVex.Share.Domain;
 using Microsoft.EntityFrameworkCore;

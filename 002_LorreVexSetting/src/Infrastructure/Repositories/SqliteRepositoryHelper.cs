@@ -1,6 +1,6 @@
 using System.Data.Common;
 using Dapper;
-using LorreVex.Setting.Domain.RepositoryAbstractions;
+using LorreVex.Setting.Infrastructure.Repositories;
 using LorreVex.Share.API.Queries;
 using LorreVex.Setting.Infrastructure.Queries;
 using cs = LorreVex.Setting.Domain.ComparingSettingAggregate.ComparingSetting;

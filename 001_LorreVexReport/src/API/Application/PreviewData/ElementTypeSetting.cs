@@ -5,6 +5,11 @@ namespace LorreVex.Report.API.Application.PreviewData
 {
     public class ElementTypeSetting
     {
+        /// <summary>
+        /// Written for a disabled type: the customize table writes "not compare" as an empty cell.
+        /// </summary>
+        public const string NonCompareTypeString = "";
+
         public string ElementType { get; set; }
         public string ExecutionType { get; set; }
     }

@@ -68,6 +68,7 @@ public class ValidationSettingApplicationService
         // Fixing also opens a fresh draft from the master, and that new draft is returned in place
         // of the fixed one.
         var newDraft = _draftRepository.Add(rule.CreateNewDraft());
+        await _draftRepository.UnitOfWork.SaveEntitiesAsync(cancellationToken);
 
         return (newDraft, true);
     }

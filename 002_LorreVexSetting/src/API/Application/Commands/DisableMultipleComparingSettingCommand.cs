@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Draft = LorreVex.Setting.Domain.DraftAggregate.Draft;
+using ComparingSetting = LorreVex.Setting.Domain.ComparingSettingAggregate.ComparingSetting;
 
 /// <summary>
 /// Asks for comparing settings in one draft to be switched off for each given type and property

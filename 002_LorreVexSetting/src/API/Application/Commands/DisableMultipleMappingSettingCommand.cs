@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Draft = LorreVex.Setting.Domain.DraftAggregate.Draft;
+using MappingSetting = LorreVex.Setting.Domain.MappingSettingAggregate.MappingSetting;
 
 /// <summary>
 /// Asks for mapping settings in one draft to be switched off for each given type and property key.

@@ -13,6 +13,9 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Draft = LorreVex.Setting.Domain.DraftAggregate.Draft;
+using MappingSetting = LorreVex.Setting.Domain.MappingSettingAggregate.MappingSetting;
+using ElementType = LorreVex.Setting.Domain.ElementTypeAggregate.ElementType;
+using Property = LorreVex.Setting.Domain.ElementTypeAggregate.Property;
 
 /// <summary>
 /// Asks for mapping settings in one draft to be switched on for each given type and property key.

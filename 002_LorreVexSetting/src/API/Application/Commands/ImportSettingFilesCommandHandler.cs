@@ -7,6 +7,7 @@ using Microsoft.Extensions.Logging;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
+using ValidationConfiguration = LorreVex.Setting.API.DTO.ValidationConfiguration;
 
 namespace LorreVex.Setting.API.Application.Commands
 {
@@ -43,10 +44,10 @@ namespace LorreVex.Setting.API.Application.Commands
                 var setting = await ImportSettingCommandHandler.ImportSettingFiles(
                     _configurationRepository,
                     customizeTable: request.CustomizeTable,
-                    masterList: null,
+                    customizeUtility: null,
                     parameterFile: request.ParameterFile,
                     customizeTableHandler: _customizeTableHandler,
-                    masterListHandler: null,
+                    customizeUtilityHandler: null,
                     parameterFileHandler: _parameterFileHandler,
                     name: request.Name,
                     comment: request.Comment);

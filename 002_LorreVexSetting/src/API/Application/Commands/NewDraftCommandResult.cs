@@ -11,7 +11,7 @@ namespace LorreVex.Setting.API.Application.Commands
     public class NewDraftCommandResult<T> : INewDrafts
     {
         public T CommandResult { get; }
-        public IReadOnlyCollection<(Guid DraftId, Draft NewDraft)> Drafts { get; }
+        public IReadOnlyCollection<(Guid id, Draft draft)> Drafts { get; }
 
         public NewDraftCommandResult(T commandResult, IEnumerable<(Guid, Draft)> drafts)
         {

@@ -20,6 +20,12 @@ using LorreVex.Setting.Infrastructure;
 using LorreVex.Setting.Infrastructure.Repositories;
 using LorreVex.Setting.API.Application.ApplicationServices;
 using Microsoft.Extensions.Logging;
+using ElementTypeSetting = LorreVex.Setting.Domain.ElementTypeSettingAggregate.ElementTypeSetting;
+using MappingSetting = LorreVex.Setting.Domain.MappingSettingAggregate.MappingSetting;
+using LogicSetting = LorreVex.Setting.Domain.Common.LogicSetting;
+using GroupingSetting = LorreVex.Setting.Domain.GroupingSettingAggregate.GroupingSetting;
+using ComparingSetting = LorreVex.Setting.Domain.ComparingSettingAggregate.ComparingSetting;
+using CategoryComparisonFilter = LorreVex.Setting.Domain.CategoryComparisonFilterAggregate.CategoryComparisonFilter;
 
 namespace LorreVex.Setting.API.Application.Commands
 {

@@ -13,6 +13,8 @@ using System.Threading.Tasks;
 using LorreVex.Share.Domain;
 using LorreVex.Setting.API.Application.ApplicationServices;
 using Microsoft.Extensions.Logging;
+using ComparingSetting = LorreVex.Setting.Domain.ComparingSettingAggregate.ComparingSetting;
+using ParameterValue = LorreVex.Setting.API.DTO.ParameterValue;
 
 namespace LorreVex.Setting.API.Application.Commands
 {

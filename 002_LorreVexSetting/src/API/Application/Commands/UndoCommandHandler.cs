@@ -16,6 +16,12 @@ using LorreVex.Setting.Domain.Common;
 using LorreVex.Setting.Domain.LogicAggregate;
 using LorreVex.Setting.Domain.CategoryComparisonFilterAggregate;
 using Draft = LorreVex.Setting.Domain.DraftAggregate.Draft;
+using ElementTypeSetting = LorreVex.Setting.Domain.ElementTypeSettingAggregate.ElementTypeSetting;
+using MappingSetting = LorreVex.Setting.Domain.MappingSettingAggregate.MappingSetting;
+using LogicSetting = LorreVex.Setting.Domain.Common.LogicSetting;
+using GroupingSetting = LorreVex.Setting.Domain.GroupingSettingAggregate.GroupingSetting;
+using ComparingSetting = LorreVex.Setting.Domain.ComparingSettingAggregate.ComparingSetting;
+using CategoryComparisonFilter = LorreVex.Setting.Domain.CategoryComparisonFilterAggregate.CategoryComparisonFilter;
 
 namespace LorreVex.Setting.API.Application.Commands;
 

@@ -13,6 +13,8 @@ using LorreVex.Setting.Domain.ParameterFileMasterAggregate;
 using LorreVex.Setting.Domain.ValidationConfigurationAggregate;
 using LorreVex.Setting.Domain.ValidationSettingMasterAggregate;
 using LorreVex.Share.Utils;
+using Draft = LorreVex.Setting.Domain.DraftAggregate.Draft;
+using ValidationConfiguration = LorreVex.Setting.Domain.ValidationConfigurationAggregate.ValidationConfiguration;
 
 namespace LorreVex.Setting.API.Application.ConfigurationFile;
 

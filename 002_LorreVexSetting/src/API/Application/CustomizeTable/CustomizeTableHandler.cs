@@ -310,8 +310,8 @@ public class CustomizeTableHandler
 			validationSetting: validationSettingMaster,
 			firstModelExtractionSetting: extractionSettingMaster1,
 			secondModelExtractionSetting: extractionSettingMaster2,
-			customizeUtilityMaster: null,
-			parameterFileMaster: null));
+			customizeUtility: null,
+			parameterFile: null));
 		await _configurationRepository.UnitOfWork.SaveEntitiesAsync();
 		_context.ChangeTracker.Clear(); // Entity Framework Coreのバグ対応。 SQLiteの場合、SaveChanges直後に同じデータへのアクセスは失敗する
 		return configuration;

@@ -1,7 +1,0 @@
-using System.Data.SQLite;
-
-namespace LorreVex.Report.API.Queries;
-
-public partial class SqliteConfiguratorFileQueries : IConfiguratorFileQueries
-{
-}

@@ -1,0 +1,1 @@
+public class Probe { [Xunit.Fact] public void P() { } }
