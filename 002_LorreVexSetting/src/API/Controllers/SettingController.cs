@@ -5,7 +5,6 @@ using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using LorreVex.Setting.API.Application.Commands;
 using LorreVex.Setting.API.Application.ConfigurationFile;
-using LorreVex.Setting.API.Queries;
 using LorreVex.Setting.API.DTO;
 using LorreVex.Setting.API.Queries;
 using LorreVex.Setting.Domain.Common;

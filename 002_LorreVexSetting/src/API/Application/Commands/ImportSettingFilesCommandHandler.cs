@@ -13,7 +13,7 @@ namespace LorreVex.Setting.API.Application.Commands
 {
     /// <summary>
     /// Handles an import of customize table and parameter file into a new validation configuration;
-    /// the master list is never part of this path.
+    /// the customize utility is never part of this path.
     /// </summary>
     public class ImportSettingFilesCommandHandler
         : IRequestHandler<ImportSettingFilesCommand, ValidationConfiguration>
@@ -39,7 +39,7 @@ namespace LorreVex.Setting.API.Application.Commands
         {
             try
             {
-                // Master list and its handler are passed as null, so the shared import routine
+                // Customize utility and its handler are passed as null, so the shared import routine
                 // must accept their absence for this command.
                 var setting = await ImportSettingCommandHandler.ImportSettingFiles(
                     _configurationRepository,

@@ -1,1 +1,0 @@
-public class Probe { [Xunit.Fact] public void P() { } }
