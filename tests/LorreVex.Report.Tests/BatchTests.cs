@@ -28,7 +28,8 @@ namespace LorreVex.Report.Tests
         [Fact]
         public void Batch_writes_the_nine_cache_files_with_the_input_data()
         {
-            var output = Path.Combine(NewFolder(), "cache");
+            var dir = NewFolder();
+            var output = Path.Combine(dir, "cache");
 
             Assert.Equal(0, Program.Main(new[] { "-i", TestData.ConfiguratorPath, "-o", output }));
 
@@ -43,13 +44,15 @@ namespace LorreVex.Report.Tests
                 .Single(x => x.GetProperty("propertyKey").GetString() == "mass");
             Assert.Equal(("1.5", "1.6", "diff"), (compare.GetProperty("firstValue").GetString(), compare.GetProperty("secondValue").GetString(), compare.GetProperty("result").GetString()));
             Assert.Equal(3, ReadCache(output, "instanceSummaries", "CV_INSTANCE_SUMMARIES_CACHE=").GetArrayLength());
-            Assert.Equal("0 0 1", ReadCache(output, "instanceCompareResults", "CV_INSTANCE_COMPARE_RESULTS_CACHE=")[0].GetProperty("secondValue").GetString());
+            Assert.Equal(new[] { "0 0 0=same", "0 0 1=diff" }, ReadCache(output, "instanceCompareResults", "CV_INSTANCE_COMPARE_RESULTS_CACHE=").EnumerateArray()
+                .Select(x => $"{x.GetProperty("secondValue")}={x.GetProperty("result")}").OrderBy(x => x));
             Assert.Equal(7, ReadCache(output, "geomDiffResults", "CV_GEOM_DIFF_RESULTS_CACHE=")[0].GetProperty("geomDiffId").GetInt64());
             Assert.Equal("blue", ReadCache(output, "brepAttrResults", "CV_BREP_ATTR_RESULTS_CACHE=")[0].GetProperty("secondProperty").GetProperty("values")[0].GetString());
             Assert.Equal(14, ReadCache(output, "integratedResults", "CV_INTEGRATED_RESULTS_CACHE=").GetArrayLength());
             var information = ReadCache(output, "information", "CV_INFORMATION_CACHE=");
             Assert.Equal("new.prt", information.GetProperty("secondCadModel").GetProperty("cadFile").GetString());
             Assert.Equal("0.01", information.GetProperty("executionProperties")[0].GetProperty("value").GetString());
+            Directory.Delete(dir, true);
         }
 
         [Fact]
@@ -59,6 +62,7 @@ namespace LorreVex.Report.Tests
 
             Assert.Equal(1, Program.Main(new[] { "-i", Path.Combine(dir, "missing.json"), "-o", Path.Combine(dir, "cache") }));
             Assert.False(Directory.Exists(Path.Combine(dir, "cache")));
+            Directory.Delete(dir, true);
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.Json;
 using Xunit;
 
 namespace LorreVex.Report.Tests
@@ -39,6 +40,26 @@ namespace LorreVex.Report.Tests
                 }
                 return dir.FullName;
             }
+        }
+
+        public const string Api = "/api/v1/report/";
+
+        public static async Task<HttpResponseMessage> Upload(HttpClient client, string path, byte[] content, string fileName)
+        {
+            using var form = new MultipartFormDataContent();
+            form.Add(new ByteArrayContent(content), "file", fileName);
+            return await client.PostAsync(path, form);
+        }
+
+        /// <summary>
+        /// GET on the Report service, which must answer 200 with JSON.
+        /// </summary>
+        public async Task<JsonElement> Get(string path)
+        {
+            var response = await Report.GetAsync(Api + path);
+            var body = await response.Content.ReadAsStringAsync();
+            Assert.True(response.StatusCode == HttpStatusCode.OK, $"{path}: {response.StatusCode} {body}");
+            return JsonDocument.Parse(body).RootElement;
         }
 
         public static HttpClient Client(string baseUrl) =>
@@ -115,6 +136,13 @@ namespace LorreVex.Report.Tests
                     process.WaitForExit();
                 }
                 process.Dispose();
+            }
+            try
+            {
+                Directory.Delete(WorkFolder, true);
+            }
+            catch (IOException)
+            {
             }
         }
     }

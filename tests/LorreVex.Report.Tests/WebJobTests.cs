@@ -1,5 +1,4 @@
 using System.IO;
-using System.IO.Compression;
 using System.Net;
 using System.Net.Http;
 using System.Text;
@@ -14,7 +13,7 @@ namespace LorreVex.Report.Tests
     [Collection("services")]
     public class WebJobTests
     {
-        private const string Api = "/api/v1/report/";
+        private const string Api = ServicesFixture.Api;
         private readonly ServicesFixture _services;
         private HttpClient Report => _services.Report;
 
@@ -23,29 +22,18 @@ namespace LorreVex.Report.Tests
             _services = services;
         }
 
-        private static async Task<HttpResponseMessage> Upload(HttpClient client, string path, byte[] content, string fileName)
-        {
-            using var form = new MultipartFormDataContent();
-            form.Add(new ByteArrayContent(content), "file", fileName);
-            return await client.PostAsync(path, form);
-        }
-
         private async Task<Guid> ImportConfiguratorFile()
         {
-            var response = await Upload(Report, Api + "configuratorFiles/import?name=n&comment=c", File.ReadAllBytes(TestData.ConfiguratorPath), "configurator.json");
+            var response = await ServicesFixture.Upload(Report, Api + "configuratorFiles/import?name=n&comment=c", File.ReadAllBytes(TestData.ConfiguratorPath), "configurator.json");
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             return JsonSerializer.Deserialize<Guid>(await response.Content.ReadAsStringAsync());
         }
 
-        private async Task<JsonElement> Get(string path)
-        {
-            var response = await Report.GetAsync(Api + path);
-            var body = await response.Content.ReadAsStringAsync();
-            Assert.True(response.StatusCode == HttpStatusCode.OK, $"{path}: {response.StatusCode} {body}");
-            return JsonDocument.Parse(body).RootElement;
-        }
-
-        private static string Text(JsonElement x, string name) => x.GetProperty(name).ValueKind == JsonValueKind.Null ? "" : x.GetProperty(name).ToString();
+        /// <summary>
+        /// A missing or null member reads as "" (the export leaves nulls out).
+        /// </summary>
+        private static string Text(JsonElement x, string name) =>
+            !x.TryGetProperty(name, out var value) || value.ValueKind == JsonValueKind.Null ? "" : value.ValueKind == JsonValueKind.Array ? JsonSerializer.Serialize(value) : value.ToString();
 
         private static string[] Rows(JsonElement array, params string[] names) =>
             array.EnumerateArray().Select(x => string.Join("|", names.Select(n => Text(x, n)))).OrderBy(x => x, StringComparer.Ordinal).ToArray();
@@ -55,8 +43,8 @@ namespace LorreVex.Report.Tests
         /// </summary>
         private async Task<(string C1, string D1, string E1, string F1)> PairIds(Guid id)
         {
-            var component = (await Get($"componentSummaries/{id}")).EnumerateArray().Single(x => Text(x, "firstComponentEnfId") == "c1");
-            var element = (await Get($"elementSummaries/{id}")).EnumerateArray().Single(x => Text(x, "firstElementEnfId") == "e1");
+            var component = (await _services.Get($"componentSummaries/{id}")).EnumerateArray().Single(x => Text(x, "firstComponentEnfId") == "c1");
+            var element = (await _services.Get($"elementSummaries/{id}")).EnumerateArray().Single(x => Text(x, "firstElementEnfId") == "e1");
             return (Text(component, "firstComponentId"), Text(component, "secondComponentId"), Text(element, "firstElementId"), Text(element, "secondElementId"));
         }
 
@@ -65,7 +53,7 @@ namespace LorreVex.Report.Tests
         {
             var id = await ImportConfiguratorFile();
 
-            var exported = await Get($"configuratorFiles/export?configuratorFileId={id}");
+            var exported = await _services.Get($"configuratorFiles/export?configuratorFileId={id}");
 
             var input = JsonDocument.Parse(File.ReadAllText(TestData.ConfiguratorPath)).RootElement;
             foreach (var model in new[] { "firstModel", "secondModel" })
@@ -86,21 +74,33 @@ namespace LorreVex.Report.Tests
         }
 
         [Fact]
-        public async Task Summaries_count_the_imported_results()
+        public async Task Configurator_file_import_refuses_a_newer_version_or_an_unknown_component_type()
+        {
+            var text = File.ReadAllText(TestData.ConfiguratorPath);
+            foreach (var (from, to) in new[] { ("\"version\": \"1.4.0\"", "\"version\": \"1.5.0\""), ("\"componentType\": \"part\"", "\"componentType\": \"sheet\"") })
+            {
+                Assert.Contains(from, text);
+                var response = await ServicesFixture.Upload(Report, Api + "configuratorFiles/import", Encoding.UTF8.GetBytes(text.Replace(from, to)), "configurator.json");
+                Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+            }
+        }
+
+        [Fact]
+        public async Task Configurator_file_import_then_summaries_count_the_files_results()
         {
             var id = await ImportConfiguratorFile();
 
             Assert.Equal(new[] { "c0|d0|same", "c1|d1|diff", "c3||source_only", "|d4|target_only" },
-                Rows(await Get($"componentSummaries/{id}"), "firstComponentEnfId", "secondComponentEnfId", "result"));
+                Rows(await _services.Get($"componentSummaries/{id}"), "firstComponentEnfId", "secondComponentEnfId", "result"));
             Assert.Equal(new[] { "Component|0|1|0|0", "Face|0|1|1|0" },
-                Rows(await Get($"elementTypeSummaries/{id}"), "elementType", "same", "diff", "sourceOnly", "targetOnly"));
+                Rows(await _services.Get($"elementTypeSummaries/{id}"), "elementType", "same", "diff", "sourceOnly", "targetOnly"));
             Assert.Equal(new[] { "Component|physical|0|1", "Face|attribute|1|0", "Face|geometry|0|1" },
-                Rows(await Get($"categorySummaries/{id}"), "elementType", "category", "same", "diff"));
-            var geomDiff = (await Get($"geomDiffComponentSummaries/{id}")).EnumerateArray().Single();
+                Rows(await _services.Get($"categorySummaries/{id}"), "elementType", "category", "same", "diff"));
+            var geomDiff = (await _services.Get($"geomDiffComponentSummaries/{id}")).EnumerateArray().Single();
             Assert.Equal("Bracket", Text(geomDiff, "secondComponentName"));
             Assert.Equal(new[] { "i0|j0|same", "i1|j1|diff", "|j2|target_only" },
-                Rows(await Get($"instanceSummaries/{id}"), "firstInstanceEnfId", "secondInstanceEnfId", "result"));
-            var integrated = (await Get($"integratedResults/{id}")).EnumerateArray().GroupBy(x => Text(x, "resultType")).ToDictionary(x => x.Key, x => x.Count());
+                Rows(await _services.Get($"instanceSummaries/{id}"), "firstInstanceEnfId", "secondInstanceEnfId", "result"));
+            var integrated = (await _services.Get($"integratedResults/{id}")).EnumerateArray().GroupBy(x => Text(x, "resultType")).ToDictionary(x => x.Key, x => x.Count());
             Assert.Equal(new Dictionary<string, int> { ["Component"] = 4, ["Element"] = 5, ["Instance"] = 3, ["GeomDiff"] = 1, ["BrepAttr"] = 1 }, integrated);
         }
 
@@ -111,9 +111,9 @@ namespace LorreVex.Report.Tests
             var (c1, d1, _, _) = await PairIds(id);
 
             Assert.Equal(new[] { "mass|1.5|1.6" },
-                Rows(await Get($"componentMappingResults/{id}?firstComponentId={c1}&secondComponentId={d1}"), "propertyKey", "firstValue", "secondValue"));
+                Rows(await _services.Get($"componentMappingResults/{id}?firstComponentId={c1}&secondComponentId={d1}"), "propertyKey", "firstValue", "secondValue"));
             Assert.Equal(new[] { "mass|1.6 kg|physical" },
-                Rows(await Get($"componentMappingProperties/{d1}"), "propertyKey", "displayValue", "category"));
+                Rows(await _services.Get($"componentMappingProperties/{d1}"), "propertyKey", "displayValue", "category"));
             var oneId = await Report.GetAsync(Api + $"componentMappingResults/{id}?firstComponentId={c1}");
             Assert.Equal(HttpStatusCode.BadRequest, oneId.StatusCode);
         }
@@ -125,15 +125,15 @@ namespace LorreVex.Report.Tests
             var (c1, d1, e1, f1) = await PairIds(id);
 
             Assert.Equal(new[] { "e1|f1|diff", "e2||source_only" },
-                Rows(await Get($"elementSummaries/{id}?firstComponentId={c1}&secondComponentId={d1}&elementType=Face"), "firstElementEnfId", "secondElementEnfId", "result"));
+                Rows(await _services.Get($"elementSummaries/{id}?firstComponentId={c1}&secondComponentId={d1}&elementType=Face"), "firstElementEnfId", "secondElementEnfId", "result"));
             Assert.Equal(new[] { "area|10|12", "color|red|red" },
-                Rows(await Get($"elementMappingResults/{id}?firstElementId={e1}&secondElementId={f1}"), "propertyKey", "firstValue", "secondValue"));
+                Rows(await _services.Get($"elementMappingResults/{id}?firstElementId={e1}&secondElementId={f1}"), "propertyKey", "firstValue", "secondValue"));
             Assert.Equal(new[] { "area|10 mm2|12 mm2|diff", "color|red|red|same" },
-                Rows(await Get($"compareResults/{id}?firstElementId={e1}&secondElementId={f1}"), "propertyKey", "firstDisplayValue", "secondDisplayValue", "result"));
+                Rows(await _services.Get($"compareResults/{id}?firstElementId={e1}&secondElementId={f1}"), "propertyKey", "firstDisplayValue", "secondDisplayValue", "result"));
             Assert.Equal(new[] { "Component|Bracket", "Face|Face1", "Face|Face2" },
-                Rows(await Get($"elements/{c1}"), "elementType", "name"));
-            Assert.Equal(new[] { "area|12|Double", "color|red|String" }.Select(x => x.ToLowerInvariant()),
-                Rows(await Get($"properties/{f1}"), "propertyKey", "value", "valueType"));
+                Rows(await _services.Get($"elements/{c1}"), "elementType", "name"));
+            Assert.Equal(new[] { "area|12|double", "color|red|string" },
+                Rows(await _services.Get($"properties/{f1}"), "propertyKey", "value", "valueType"));
             var oneId = await Report.GetAsync(Api + $"elementSummaries/{id}?firstComponentId={c1}");
             Assert.Equal(HttpStatusCode.BadRequest, oneId.StatusCode);
         }
@@ -144,11 +144,11 @@ namespace LorreVex.Report.Tests
             var id = await ImportConfiguratorFile();
             var (c1, d1, _, _) = await PairIds(id);
 
-            var geomDiff = (await Get($"geomDiffResults/{id}?firstComponentId={c1}&secondComponentId={d1}&geomDiffType=shape")).EnumerateArray().Single();
+            var geomDiff = (await _services.Get($"geomDiffResults/{id}?firstComponentId={c1}&secondComponentId={d1}&geomDiffType=shape")).EnumerateArray().Single();
             Assert.Equal(7, geomDiff.GetProperty("geomDiffId").GetInt64());
             Assert.Equal("0.5", geomDiff.GetProperty("firstProperty").GetProperty("maxDist").GetString());
             Assert.Equal("1 2 4", geomDiff.GetProperty("secondProperty").GetProperty("maxDistCod").GetString());
-            var brepAttr = (await Get($"brepAttrResults/{id}")).EnumerateArray().Single();
+            var brepAttr = (await _services.Get($"brepAttrResults/{id}")).EnumerateArray().Single();
             Assert.Equal(("rgb", "diff", "red", "blue"), (Text(brepAttr, "propertyKey"), Text(brepAttr, "result"),
                 brepAttr.GetProperty("firstProperty").GetProperty("values")[0].GetString(), brepAttr.GetProperty("secondProperty").GetProperty("values")[0].GetString()));
         }
@@ -158,8 +158,8 @@ namespace LorreVex.Report.Tests
         {
             var id = await ImportConfiguratorFile();
 
-            Assert.Equal(new[] { "position|0 0 0|0 0 1|diff" },
-                Rows(await Get($"instanceCompareResults/{id}"), "propertyKey", "firstValue", "secondValue", "result"));
+            Assert.Equal(new[] { "position|0 0 0|0 0 0|same", "position|0 0 0|0 0 1|diff" },
+                Rows(await _services.Get($"instanceCompareResults/{id}"), "propertyKey", "firstValue", "secondValue", "result"));
         }
 
         [Fact]
@@ -169,11 +169,11 @@ namespace LorreVex.Report.Tests
             var (c1, d1, e1, f1) = await PairIds(id);
 
             Assert.Equal(new[] { "area|True" },
-                Rows(await Get($"groupingResults/properties/{id}?elementType=Face&firstId={e1}&secondId={f1}"), "propertyKey", "inSameGroup"));
+                Rows(await _services.Get($"groupingResults/properties/{id}?elementType=Face&firstId={e1}&secondId={f1}"), "propertyKey", "inSameGroup"));
             Assert.Equal(new[] { "name|True" },
-                Rows(await Get($"groupingResults/properties/{id}?elementType=Component&firstId={c1}&secondId={d1}"), "propertyKey", "inSameGroup"));
+                Rows(await _services.Get($"groupingResults/properties/{id}?elementType=Component&firstId={c1}&secondId={d1}"), "propertyKey", "inSameGroup"));
             Assert.Equal(new[] { "Component|True", "Face|True" },
-                Rows(await Get($"elementTypeSettings/{id}"), "elementType", "isEnabled"));
+                Rows(await _services.Get($"elementTypeSettings/{id}"), "elementType", "isEnabled"));
         }
 
         [Fact]
