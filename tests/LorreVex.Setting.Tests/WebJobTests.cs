@@ -181,6 +181,7 @@ public class WebJobTests
 
         var snippets = await _service.Get($"settings/validation/draft/{draftId}/mappingSettingLogicSnippets?typeKey=Edge");
         Assert.Equal("score_ratio(source, target, 0.2)", (string)snippets.AsArray().Single(x => (string)x!["propertyKey"] == "length")!["snippet"]);
+        Assert.Equal("score_equal(source, target)", (string)snippets.AsArray().Single(x => (string)x!["propertyKey"] == "color")!["snippet"]);
         Assert.Equal(new[] { "color", "length" }, Values(snippets, "propertyKey").Order());
 
         Assert.Equal(HttpStatusCode.BadRequest, (await _client.GetAsync($"settings/validation/draft/{draftId}/mappingSettings")).StatusCode);

@@ -415,7 +415,7 @@ namespace LorreVex.Setting.API.Controllers
                 .Where(x => x.IsDefault)
                 .ToList()
                 .Where(x => x.Category == LogicCategory.Score && targetTypes.Contains(x.TargetType.Id))
-                .ToDictionary(x => x.TargetType.Id, x => x.Serialize().Logic);
+                .ToDictionary(x => x.TargetType.Id, x => x.Serialize(forceSerializeDefaultLogic: true).Logic);
             // Each default-mode setting is looked up by its target type. If no default score logic
             // exists for that type, the indexer throws. Example: three properties on target type 2
             // all get the single serialized default logic for type 2.
