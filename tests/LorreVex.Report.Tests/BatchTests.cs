@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using LorreVex.Report.API;
 using Xunit;
 
@@ -52,6 +53,25 @@ namespace LorreVex.Report.Tests
             var information = ReadCache(output, "information", "CV_INFORMATION_CACHE=");
             Assert.Equal("new.prt", information.GetProperty("secondCadModel").GetProperty("cadFile").GetString());
             Assert.Equal("0.01", information.GetProperty("executionProperties")[0].GetProperty("value").GetString());
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void Batch_judges_a_pair_without_element_results_by_its_brep_attributes()
+        {
+            var dir = NewFolder();
+            var input = JsonNode.Parse(File.ReadAllText(TestData.ConfiguratorPath));
+            // A result found in the first model only has no second property.
+            input["brepAttrResults"].AsArray().Add(JsonNode.Parse(
+                "{ \"componentPairFirstEnfid\": \"c0\", \"brepAttrType\": \"color\", \"propertyKey\": \"rgb\", \"valueType\": \"string\", \"result\": \"source_only\", \"firstProperty\": { \"values\": [\"red\"] } }"));
+            File.WriteAllText(Path.Combine(dir, "configurator.json"), input.ToJsonString());
+            var output = Path.Combine(dir, "cache");
+
+            Assert.Equal(0, Program.Main(new[] { "-i", Path.Combine(dir, "configurator.json"), "-o", output }));
+
+            var components = ReadCache(output, "componentSummaries", "CV_COMPONENT_SUMMARIES_CACHE=").EnumerateArray()
+                .ToDictionary(x => $"{x.GetProperty("firstComponentEnfId")}/{x.GetProperty("secondComponentEnfId")}", x => x.GetProperty("result").GetString());
+            Assert.Equal("diff", components["c0/d0"]);
             Directory.Delete(dir, true);
         }
 

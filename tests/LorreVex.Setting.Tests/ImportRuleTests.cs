@@ -99,6 +99,26 @@ public class ImportRuleTests
     }
 
     [Fact]
+    public async Task Grouping_cells_matching_a_preset_keep_their_tolerance_on_export()
+    {
+        const string table =
+            "element_type,property,value_type,mapping_filter,execution_type,filter_grouping_tolerance,filter_compare_tolerance,filter_sort_logic_source,filter_sort_logic_target,filter_grouping_logic,filter_compare_logic\n" +
+            "Face,-,,,compare,,,,,,\n" +
+            "Face,area,Double,1,compare,0.05,0.05,by_value(value),by_value(value),\"near?(source, target, tolerance)\",\"near?(source, target, tolerance)\"\n";
+        var content = new MultipartFormDataContent
+        {
+            { new StringContent(table), "customizeTable", "rules.csv" },
+            { new StringContent(TestData.Prm), "parameterFile", "in.prm" },
+        };
+        var id = (string)(await _service.Json(await _service.Client.PostAsync("settings/importFiles", content)))["id"]!;
+
+        // The four logics (the sort ones being the default) match the "Near values" preset, whose
+        // Tolerance comes from the cells.
+        var csv = TestData.Unzip(await _service.Client.GetByteArrayAsync($"settings/export/{id}"))["customize_table.csv"];
+        Assert.StartsWith("Face,area,,,Double,1,,compare,yes,0.05,0.05,", csv.Split("\r\n")[2]);
+    }
+
+    [Fact]
     public async Task Fixing_a_second_draft_of_the_same_version_is_refused()
     {
         var masterId = (string)(await ImportFiles())["validationSettingId"]!;

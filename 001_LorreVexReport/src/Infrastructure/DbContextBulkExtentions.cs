@@ -67,9 +67,9 @@ public static class DbContextBulkExtentions
             {
                 foreach (var property in properties)
                 {
-                    // Foreign-key values are never read from the entity; for owned rows the
-                    // owner's call sets them before recursing.
-                    if (property.IsForeignKey())
+                    // The key linking an owned row to its owner is not read from the entity; the
+                    // owner's call sets it before recursing. Other foreign keys are read as usual.
+                    if (property.GetContainingForeignKeys().Any(x => x.IsOwnership))
                         continue;
                     object value = property.PropertyInfo.GetValue(entity);
                     var converter = property.GetValueConverter();
@@ -96,7 +96,10 @@ public static class DbContextBulkExtentions
 
                     var value = ownedNavigationCommand.Type.GetValue(entity);
                     // Collections recurse through BulkInsert and single references through
-                    // BulkInsertOne; dynamic lets T be the runtime element type.
+                    // BulkInsertOne; dynamic lets T be the runtime element type. An optional owned
+                    // reference that is null has no row to write.
+                    if (value == null)
+                        continue;
                     if (value is IEnumerable<object>)
                         BulkInsert(context, (dynamic)value, ownedNavigationCommand.Command,
                             ownedNavigationCommand.Type.Name, entityType);

@@ -36,20 +36,26 @@ namespace LorreVex.Report.API.Application
                 using var process = new Process();
                 // Cancellation kills the whole process tree, because the batch file starts further
                 // processes that a plain Kill would leave running.
-                var registration = cancellationToken.Register(() =>
+                using var registration = cancellationToken.Register(() =>
                 {
-                    // HasExited throws before Start, so a cancel that fires before the process
-                    // starts throws from this callback.
-                    if (!process.HasExited)
+                    // HasExited throws before Start; a cancel before the process starts is left
+                    // to the token passed to StartNew.
+                    try
                     {
-                        process.Kill(true);
+                        if (!process.HasExited)
+                        {
+                            process.Kill(true);
+                        }
+                    }
+                    catch (InvalidOperationException)
+                    {
                     }
                 });
 
                 var rc = UpdatePreviewImpl(process, asfalisModuleFolder, workFolder, customizeFolder, configuratorFilePath, outputConfiguratorFilePath);
 
                 // Unregister before the process is disposed so a late cancel cannot call Kill on a
-                // disposed Process.
+                // disposed Process; if the run throws, disposing the registration does the same.
                 registration.Unregister();
 
                 // Any nonzero exit code fails the task; the message names the work folder so its
@@ -58,7 +64,7 @@ namespace LorreVex.Report.API.Application
                 {
                     throw new Exception($"cadvalidator failed. rc={rc}, work={workFolder}");
                 }
-            });
+            }, cancellationToken);
         }
 
         private int UpdatePreviewImpl(Process process, string asfalisModuleFolder, string workFolder, string customizeFolder,
@@ -102,11 +108,17 @@ namespace LorreVex.Report.API.Application
             return Task.Factory.StartNew(() =>
             {
                 using var process = new Process();
-                var registration = cancellationToken.Register(() =>
+                using var registration = cancellationToken.Register(() =>
                 {
-                    if (!process.HasExited)
+                    try
                     {
-                        process.Kill(true);
+                        if (!process.HasExited)
+                        {
+                            process.Kill(true);
+                        }
+                    }
+                    catch (InvalidOperationException)
+                    {
                     }
                 });
 
@@ -118,7 +130,7 @@ namespace LorreVex.Report.API.Application
                 {
                     throw new Exception($"cadvalidator failed. rc={rc}, work={workFolder}");
                 }
-            });
+            }, cancellationToken);
         }
 
         /// <summary>
@@ -161,15 +173,14 @@ namespace LorreVex.Report.API.Application
             psi.CreateNoWindow = true;
             psi.WorkingDirectory = workFolder;
 
-            // Output lines are appended with no newline between them, so the saved logs run lines
-            // together.
-            string stdOut = "";
+            // Each output line is kept on its own line; the null that ends a stream adds nothing.
+            var stdOut = new StringBuilder();
             psi.RedirectStandardOutput = true;
-            process.OutputDataReceived += (sender, e) => stdOut += e.Data;
+            process.OutputDataReceived += (sender, e) => { if (e.Data != null) stdOut.AppendLine(e.Data); };
 
-            string stdErr = "";
+            var stdErr = new StringBuilder();
             psi.RedirectStandardError = true;
-            process.ErrorDataReceived += (sender, e) => stdErr += e.Data;
+            process.ErrorDataReceived += (sender, e) => { if (e.Data != null) stdErr.AppendLine(e.Data); };
 
             // This command text is only for the log; the real arguments come from ArgumentList.
             var cmd = psi.FileName + " \"" + string.Join("\" \"", psi.ArgumentList) + "\"";
@@ -189,8 +200,8 @@ namespace LorreVex.Report.API.Application
             _logger.LogInformation("{task} -- End ({cmd}), rc={exitCode}, elapsed_time=({seconds})", taskNameForLog, cmd, rc, sw.ElapsedMilliseconds / 1000.0);
 
             // Both logs are overwritten on every run in the same work folder.
-            File.WriteAllText(Path.Combine(workFolder, "stdout.log"), stdOut);
-            File.WriteAllText(Path.Combine(workFolder, "stderr.log"), stdErr);
+            File.WriteAllText(Path.Combine(workFolder, "stdout.log"), stdOut.ToString());
+            File.WriteAllText(Path.Combine(workFolder, "stderr.log"), stdErr.ToString());
 
             return rc;
         }

@@ -169,9 +169,10 @@ namespace LorreVex.Report.API.Queries
 
                 // A component pair is judged in this order: a missing side, then a Result already
                 // set on the pair, then element type differences, then boundary attribute
-                // differences, then geometry differences. A NULL summary column at any stage means
-                // no rows were joined for it, and that case yields Same. This step reads the three
-                // type-summary tables, so they must already be rebuilt for this file.
+                // differences, then geometry differences. A NULL summary column means no rows were
+                // joined for it; the pair is Same only when that holds for the stage and every
+                // later one. This step reads the three type-summary tables, so they must already
+                // be rebuilt for this file.
                 await connection.QueryAsync(
                     $@"
                     INSERT INTO [ComponentSummaries]
@@ -184,9 +185,9 @@ namespace LorreVex.Report.API.Queries
                             WHEN componentPair.[FirstComponentId] IS NULL THEN {Result.TargetOnly.Id}
                             WHEN componentPair.[SecondComponentId] IS NULL THEN {Result.SourceOnly.Id}
                             WHEN componentPair.[Result] IS NOT NULL THEN componentPair.[Result]
-                            WHEN typeSummary.[Diff] IS NULL THEN {Result.Same.Id}
+                            WHEN typeSummary.[Diff] IS NULL AND brepAttrTypeSummary.[Diff] IS NULL AND geomDiffTypeSummary.[Diff] IS NULL THEN {Result.Same.Id}
                             WHEN Count(typeSummary.Diff > 0 OR typeSummary.SourceOnly > 0 OR typeSummary.TargetOnly > 0 OR NULL) > 0 THEN {Result.Diff.Id}
-                            WHEN brepAttrTypeSummary.[Diff] IS NULL THEN {Result.Same.Id}
+                            WHEN brepAttrTypeSummary.[Diff] IS NULL AND geomDiffTypeSummary.[Diff] IS NULL THEN {Result.Same.Id}
                             WHEN Count(brepAttrTypeSummary.Diff > 0 OR brepAttrTypeSummary.SourceOnly > 0 OR brepAttrTypeSummary.TargetOnly > 0 OR NULL) > 0 THEN {Result.Diff.Id}
                             WHEN geomDiffTypeSummary.[Diff] IS NULL THEN {Result.Same.Id}
                             WHEN Count(geomDiffTypeSummary.Diff > 0 OR NULL) > 0 THEN {Result.Diff.Id}

@@ -55,10 +55,9 @@ namespace LorreVex.Report.API.Queries
                 };
 
                 //existing component on which to add geomTypeSum ?
-                var existingComposant = response.LastOrDefault();
-                // Rows are merged only into the last summary, so one pair's rows join a single
-                // entry only when they arrive next to each other. The same pair appearing again
-                // after a different pair starts a second entry.
+                // Rows of one pair join its single entry wherever they arrive, also after rows of
+                // another pair.
+                var existingComposant = response.LastOrDefault(x => res.FirstComponentId == x.FirstComponentId && res.SecondComponentId == x.SecondComponentId);
                 if (existingComposant != null && (res.FirstComponentId == existingComposant.FirstComponentId && res.SecondComponentId == existingComposant.SecondComponentId))
                 {
                     if (geomTypeSum != null)

@@ -1,3 +1,4 @@
+using System.Globalization;
 using LorreVex.Report.Domain.Exceptions;
 using LorreVex.Share.Domain;
 
@@ -45,7 +46,7 @@ public class BoundingBox
 
         return new BoundingBox(spl.Select((x) =>
         {
-            if (double.TryParse(x, out var result))
+            if (double.TryParse(x, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var result))
             {
                 return result;
             }
@@ -70,7 +71,7 @@ public class BoundingBox
     {
         // Joins with one space, so Parse can read the output back when each value prints as one
         // token.
-        return string.Join(" ", this._elements);
+        return string.Join(" ", this._elements.Select(x => x.ToString(CultureInfo.InvariantCulture)));
     }
 
     public List<double> ToList()

@@ -1,3 +1,4 @@
+using System.Globalization;
 using LorreVex.Report.Domain.Exceptions;
 using LorreVex.Share.Domain;
 
@@ -43,7 +44,7 @@ public class InstanceMatrix
 
         return new InstanceMatrix(spl.Select((x) =>
         {
-            if (double.TryParse(x, out var result))
+            if (double.TryParse(x, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var result))
             {
                 return result;
             }
@@ -54,6 +55,6 @@ public class InstanceMatrix
     public override string ToString()
     {
         // Space-joined output in the same order Parse reads.
-        return string.Join(" ", this._elements);
+        return string.Join(" ", this._elements.Select(x => x.ToString(CultureInfo.InvariantCulture)));
     }
 }

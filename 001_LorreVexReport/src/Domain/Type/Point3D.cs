@@ -1,3 +1,4 @@
+using System.Globalization;
 using LorreVex.Report.Domain.Exceptions;
 using LorreVex.Share.Domain;
 
@@ -43,7 +44,7 @@ public class Point3D
 
         return new Point3D(spl.Select((x) =>
         {
-            if (double.TryParse(x, out var result))
+            if (double.TryParse(x, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var result))
             {
                 return result;
             }
@@ -67,7 +68,7 @@ public class Point3D
 
     public override string ToString()
     {
-        return string.Join(" ", this._elements);
+        return string.Join(" ", this._elements.Select(x => x.ToString(CultureInfo.InvariantCulture)));
     }
 
     /// <summary>

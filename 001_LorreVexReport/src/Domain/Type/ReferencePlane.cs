@@ -1,3 +1,4 @@
+using System.Globalization;
 using LorreVex.Report.Domain.Exceptions;
 using LorreVex.Share.Domain;
 
@@ -42,7 +43,7 @@ public class ReferencePlane
 
         return new ReferencePlane(spl.Select((x) =>
         {
-            if (double.TryParse(x, out var result))
+            if (double.TryParse(x, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var result))
             {
                 return result;
             }
@@ -54,6 +55,6 @@ public class ReferencePlane
     {
         // Space-joined output in the order Parse reads, so it round-trips when each value prints
         // as one token.
-        return string.Join(" ", this._elements);
+        return string.Join(" ", this._elements.Select(x => x.ToString(CultureInfo.InvariantCulture)));
     }
 }

@@ -276,6 +276,7 @@ namespace LorreVex.Setting.API.Controllers
             // Creates a new revision on the draft and returns the updated draft state.
             var command = new AddNewRevisionCommand() { DraftId = id };
             var revised = await _mediator.Send(command, _lifetime.ApplicationStopping);
+            if (revised is null) return NotFound();
             return Ok(new Draft(revised));
         }
 

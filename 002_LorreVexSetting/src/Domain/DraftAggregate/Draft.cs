@@ -125,7 +125,7 @@ namespace LorreVex.Setting.Domain.DraftAggregate
 
         /// <summary>
         /// All four TryEdit overloads apply the same checks. If editAction throws, EndEdit is
-        /// skipped and the nesting counter stays raised.
+        /// skipped, so the state stays as it was, and the nesting counter is lowered again.
         /// </summary>
         public void TryEdit(Guid draftId, Action editAction)
         {
@@ -138,7 +138,15 @@ namespace LorreVex.Setting.Domain.DraftAggregate
                 throw new Exceptions.SettingDomainException("Token has already been fixed.");
             }
             BeginEdit();
-            editAction();
+            try
+            {
+                editAction();
+            }
+            catch
+            {
+                _tryEditing--;
+                throw;
+            }
             EndEdit();
         }
         public T TryEdit<T>(Guid draftId, Func<T> editAction)
@@ -152,7 +160,16 @@ namespace LorreVex.Setting.Domain.DraftAggregate
                 throw new Exceptions.SettingDomainException("Token has already been fixed.");
             }
             BeginEdit();
-            var result = editAction();
+            T result;
+            try
+            {
+                result = editAction();
+            }
+            catch
+            {
+                _tryEditing--;
+                throw;
+            }
             EndEdit();
             return result;
         }
@@ -167,7 +184,15 @@ namespace LorreVex.Setting.Domain.DraftAggregate
                 throw new Exceptions.SettingDomainException("Token has already been fixed.");
             }
             BeginEdit();
-            await editAction();
+            try
+            {
+                await editAction();
+            }
+            catch
+            {
+                _tryEditing--;
+                throw;
+            }
             EndEdit();
         }
         public async Task<T> TryEditAsync<T>(Guid draftId, Func<Task<T>> editAction)
@@ -181,7 +206,16 @@ namespace LorreVex.Setting.Domain.DraftAggregate
                 throw new Exceptions.SettingDomainException("Token has already been fixed.");
             }
             BeginEdit();
-            var result = await editAction();
+            T result;
+            try
+            {
+                result = await editAction();
+            }
+            catch
+            {
+                _tryEditing--;
+                throw;
+            }
             EndEdit();
             return result;
         }

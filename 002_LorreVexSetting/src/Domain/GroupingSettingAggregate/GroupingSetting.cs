@@ -209,7 +209,9 @@ public class GroupingSetting : Entity, IAggregateRoot
 
             if (logic != null)
             {
-                SimpleLogicId = logic.Id;
+                // Starts from the preset's default parameter values, which the loop below then
+                // overwrites with the values copied from the logics.
+                SetSimpleLogic(draft, logic, Enumerable.Empty<(string parameterName, string value)>());
 
                 foreach (var parameter in logic.Parameters)
                 {
@@ -238,9 +240,6 @@ public class GroupingSetting : Entity, IAggregateRoot
                     // If the preset lists a target logic outside the four known ones, or has no
                     // mapping target, `applying` or `target` stays null and this line throws.
                     var value = applying.Parameters.FirstOrDefault(x => x.ParameterName == target.ParameterName)?.Value;
-                    // This searches _simpleLogicParameters, which is still empty at this point on
-                    // both create paths, because SetSimpleLogic is never called on them. The
-                    // parameter values copied from the logics are therefore not stored.
                     this._simpleLogicParameters.FirstOrDefault(x => x.ParameterDisplayName == parameter.DisplayName)?.SetValue(draft, value);
 #pragma warning restore CS8602
                 }
@@ -373,6 +372,10 @@ public class GroupingSetting : Entity, IAggregateRoot
     public void PlayBackDomainEvent(Guid draftId,
                                     IEnumerable<IConfigurationDomainEvent> events)
     {
+        // DraftId is set before the replay, so the parameter values rebuilt inside ApplySnapshot
+        // are tied to the target draft.
+        DraftId = draftId;
+
         // Events are applied in the order they are given. For each Updated event the whole state
         // is replaced by that event's snapshot, so the last matching Updated event decides the
         // result.
@@ -398,10 +401,6 @@ public class GroupingSetting : Entity, IAggregateRoot
                 ApplySnapshot(updateEvent.ConcreteData);
             }
         }
-
-        // DraftId is set after the replay, so the parameter values rebuilt inside ApplySnapshot
-        // are tied to the previous DraftId.
-        DraftId = draftId;
     }
 
     /// <summary>

@@ -116,8 +116,10 @@ public class Logic : Entity, IAggregateRoot
         data = null;
 
         // Argument tokens are word characters or dots, separated by spaces or commas; "Fn(a, 1.5)"
-        // yields functionName "Fn" and captures "a" and "1.5".
-        const string regexPattern = @"^(?<functionName>[a-zA-Z_0-9?!]+)\s*\(\s*((?<parameter>(\w|\.)+)(\s|\,)*)*\)$";
+        // yields functionName "Fn" and captures "a" and "1.5". Tokens and separators are atomic
+        // groups, so a text that does not match fails at once instead of backtracking through
+        // every way of splitting a long token.
+        const string regexPattern = @"^(?<functionName>[a-zA-Z_0-9?!]+)\s*\(\s*((?<parameter>(?>(\w|\.)+))(?>(\s|\,)*))*\)$";
 
         var regex = new Regex(regexPattern);
 

@@ -16,9 +16,8 @@ namespace LorreVex.Report.API.Application.PreviewData
     public static class BrepAttrExtensions
     {
         /// <summary>
-        /// ignoreOrder is accepted but not passed to the property comparisons, which always compare
-        /// lists in order. The properties are dereferenced directly, so a null FirstProperty or
-        /// SecondProperty on self throws.
+        /// ignoreOrder is passed on to the property comparisons. A null FirstProperty or
+        /// SecondProperty equals only a null one.
         /// </summary>
         public static bool DeepEquals(this BrepAttrResult self, BrepAttrResult other, bool ignoreOrder = false)
         {
@@ -27,8 +26,8 @@ namespace LorreVex.Report.API.Application.PreviewData
                 && self.PropertyKey == other.PropertyKey
                 && self.ValueType == other.ValueType
                 && self.Result == other.Result
-                && self.FirstProperty.DeepEquals(other.FirstProperty)
-                && self.SecondProperty.DeepEquals(other.SecondProperty);
+                && self.FirstProperty.DeepEquals(other.FirstProperty, ignoreOrder)
+                && self.SecondProperty.DeepEquals(other.SecondProperty, ignoreOrder);
         }
 
         /// <summary>
@@ -52,12 +51,12 @@ namespace LorreVex.Report.API.Application.PreviewData
             return left.DeepEquals(right, _ignoreOrder);
         }
         /// <summary>
-        /// Uses reference hash codes while Equals compares content, so equal but distinct results
-        /// hash differently. Lookup by hash, such as Distinct, will not merge them.
+        /// Hashes the compared text fields, so equal results hash alike whatever the order of
+        /// their value lists.
         /// </summary>
         public int GetHashCode(BrepAttrResult val)
         {
-            return val.GetHashCode();
+            return HashCode.Combine(val.ComponentPairFirstEnfid, val.BrepAttrType, val.PropertyKey, val.ValueType, val.Result);
         }
     }
     /// <summary>
@@ -73,6 +72,10 @@ namespace LorreVex.Report.API.Application.PreviewData
     {
         public static bool DeepEquals(this BrepAttrResultProperty self, BrepAttrResultProperty other, bool ignoreOrder = false)
         {
+            if (self == null || other == null)
+            {
+                return self == null && other == null;
+            }
             return self.Values.ListEquals(other.Values, ignoreOrder)
                 && self.BoundingBox.ListEquals(other.BoundingBox, ignoreOrder)
                 && self.RelatedEnfIds.ListEquals(other.RelatedEnfIds, ignoreOrder);
@@ -87,7 +90,9 @@ namespace LorreVex.Report.API.Application.PreviewData
         }
         public int GetHashCode(BrepAttrResultProperty val)
         {
-            return val.GetHashCode();
+            var hash = new HashCode();
+            val.Values?.ForEach(hash.Add);
+            return hash.ToHashCode();
         }
     }
 }

@@ -35,7 +35,7 @@ namespace LorreVex.Report.API.Application.PreviewData
         }
         public int GetHashCode(CandidatePair val)
         {
-            return val.GetHashCode();
+            return HashCode.Combine(val.FirstEnfid, val.SecondEnfid);
         }
     }
 }

@@ -16,16 +16,16 @@ namespace LorreVex.Report.API.Application.PreviewData
     public static class GeometryDiffExtensions
     {
         /// <summary>
-        /// The ignoreOrder flag is not passed on to the property comparison. Lists inside
-        /// FirstProperty and SecondProperty are always compared in stored order.
+        /// The ignoreOrder flag is passed on to the property comparison of the lists inside
+        /// FirstProperty and SecondProperty.
         /// </summary>
         public static bool DeepEquals(this GeomDiffResult self, GeomDiffResult other, bool ignoreOrder = false)
         {
             return self.ComponentPairFirstEnfid == other.ComponentPairFirstEnfid
                 && self.GeomDiffType == other.GeomDiffType
                 && self.GeomDiffId == other.GeomDiffId
-                && GeometryDiffPropertyExtensions.DeepEquals(self.FirstProperty, other.FirstProperty)
-                && GeometryDiffPropertyExtensions.DeepEquals(self.SecondProperty, other.SecondProperty)
+                && GeometryDiffPropertyExtensions.DeepEquals(self.FirstProperty, other.FirstProperty, ignoreOrder)
+                && GeometryDiffPropertyExtensions.DeepEquals(self.SecondProperty, other.SecondProperty, ignoreOrder)
                 && GeometryDiffCommonPropertyExtensions.DeepEquals(self.CommonProperty, other.CommonProperty);
         }
 

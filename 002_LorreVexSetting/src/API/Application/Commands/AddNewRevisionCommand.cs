@@ -29,11 +29,10 @@ public class AddNewRevisionCommandHandler : IRequestHandler<AddNewRevisionComman
     /// </summary>
     public async Task<Draft?> Handle(AddNewRevisionCommand request, CancellationToken cancellationToken)
     {
-        // The result is used without a null check, so an unknown draft id fails at
-        // TryAddNewRevision.
+        // An unknown draft id gives null.
         var result = await _repository.GetAsync(request.DraftId);
 
-        if (result.TryAddNewRevision())
+        if (result != null && result.TryAddNewRevision())
         {
             _repository.Update(result);
             await _repository.UnitOfWork.SaveEntitiesAsync(cancellationToken);

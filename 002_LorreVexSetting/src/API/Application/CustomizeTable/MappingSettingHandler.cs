@@ -2,6 +2,7 @@ using LorreVex.Setting.API.Queries;
 using LorreVex.Setting.Domain.DraftAggregate;
 using LorreVex.Setting.Domain.LogicAggregate;
 using LorreVex.Setting.Domain.MappingSettingAggregate;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace LorreVex.Setting.API.Application.CustomizeTable;
@@ -52,7 +53,7 @@ public class MappingSettingHandler
         }
         else if (!snapthot.Mandatory)
         {
-            return snapthot.Weight.ToString();
+            return snapthot.Weight.ToString(CultureInfo.InvariantCulture);
         }
         else if (snapthot.Weight == MappingWeight.Zero.Value)
         {
@@ -60,7 +61,7 @@ public class MappingSettingHandler
         }
         else
         {
-            return $"must {snapthot.Weight}";
+            return $"must {snapthot.Weight.ToString(CultureInfo.InvariantCulture)}";
         }
     }
 
@@ -107,7 +108,7 @@ public class MappingSettingHandler
             // For "must" the weight comes from the second number and for a plain value from the
             // first; "must" with no number falls to zero, e.g. "must" gives mandatory with weight
             // 0.
-            if (decimal.TryParse(mandatory ? match.Groups["value"].Value : match.Groups["mustOrValue"].Value, out decimal d))
+            if (decimal.TryParse(mandatory ? match.Groups["value"].Value : match.Groups["mustOrValue"].Value, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal d))
             {
                 weight = new MappingWeight(d);
             }
