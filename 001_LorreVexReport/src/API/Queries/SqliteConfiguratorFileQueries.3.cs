@@ -58,7 +58,7 @@ namespace LorreVex.Report.API.Queries
                 // Rows of one pair join its single entry wherever they arrive, also after rows of
                 // another pair.
                 var existingComposant = response.LastOrDefault(x => res.FirstComponentId == x.FirstComponentId && res.SecondComponentId == x.SecondComponentId);
-                if (existingComposant != null && (res.FirstComponentId == existingComposant.FirstComponentId && res.SecondComponentId == existingComposant.SecondComponentId))
+                if (existingComposant != null)
                 {
                     if (geomTypeSum != null)
                         existingComposant.GeomDiffTypeSummaries.Add(geomTypeSum);
