@@ -36,7 +36,7 @@ namespace LorreVex.Setting.Infrastructure.Queries
             // The table and key column names are spliced into the SQL text, so they come only from
             // these fixed literals; the draft, type and revision values are passed as parameters.
             var settingVersionTable = target == TargetElementSetting.Extraction ? "ExtractionSettingVersions" : "ValidationSettingVersions";
-            var masterKethName = target == TargetElementSetting.Extraction ? "ExtractionSettingMasterId" : "ValidationSettingMasterId";
+            var masterKeyName = target == TargetElementSetting.Extraction ? "ExtractionSettingMasterId" : "ValidationSettingMasterId";
             // An enum value outside the listed cases throws rather than building SQL against an
             // unknown table.
             var snapshotTable = target switch
@@ -60,7 +60,7 @@ namespace LorreVex.Setting.Infrastructure.Queries
                     snapshot.[Snapshot]
                   FROM
                     [Drafts] draft
-                    JOIN [{settingVersionTable}] version ON version.[{masterKethName}] = draft.[MasterId]
+                    JOIN [{settingVersionTable}] version ON version.[{masterKeyName}] = draft.[MasterId]
                     JOIN [{snapshotTable}] snapshot ON version.[DraftId] = snapshot.[DraftId]
                   WHERE
                     draft.[Id] = @draftId
@@ -88,7 +88,7 @@ namespace LorreVex.Setting.Infrastructure.Queries
         public static string MakeFindPropertySettingSnapshotQueryString(TargetPropertySetting target, bool specifyRevision = false)
         {
             var settingVersionTable = target == TargetPropertySetting.Extraction ? "ExtractionSettingVersions" : "ValidationSettingVersions";
-            var masterKethName = target == TargetPropertySetting.Extraction ? "ExtractionSettingMasterId" : "ValidationSettingMasterId";
+            var masterKeyName = target == TargetPropertySetting.Extraction ? "ExtractionSettingMasterId" : "ValidationSettingMasterId";
             var snapshotTable = target switch
             {
                 TargetPropertySetting.Mapping => "MappingSettingSnapshots",
@@ -108,7 +108,7 @@ namespace LorreVex.Setting.Infrastructure.Queries
                     snapshot.[Snapshot]
                   FROM
                     [Drafts] draft
-                    JOIN [{settingVersionTable}] version ON version.[{masterKethName}] = draft.[MasterId]
+                    JOIN [{settingVersionTable}] version ON version.[{masterKeyName}] = draft.[MasterId]
                     JOIN [{snapshotTable}] snapshot ON version.[DraftId] = snapshot.[DraftId]
                   WHERE
                     draft.[Id] = @draftId
@@ -139,7 +139,7 @@ namespace LorreVex.Setting.Infrastructure.Queries
         public static string MakeFindUniqueKeySnapshotQueryString(TargetUniqueKeySetting target, bool specifyRevision = false)
         {
             var settingVersionTable = "ValidationSettingVersions";
-            var masterKethName = "ValidationSettingMasterId";
+            var masterKeyName = "ValidationSettingMasterId";
             var snapshotTable = target switch
             {
                 TargetUniqueKeySetting.CategoryComparisonFilter => "CategoryComparisonFilterSnapshots",
@@ -156,7 +156,7 @@ namespace LorreVex.Setting.Infrastructure.Queries
                     snapshot.[Snapshot]
                   FROM
                     [Drafts] draft
-                    JOIN [{settingVersionTable}] version ON version.[{masterKethName}] = draft.[MasterId]
+                    JOIN [{settingVersionTable}] version ON version.[{masterKeyName}] = draft.[MasterId]
                     JOIN [{snapshotTable}] snapshot ON version.[DraftId] = snapshot.[DraftId]
                   WHERE
                     draft.[Id] = @draftId
@@ -181,7 +181,7 @@ namespace LorreVex.Setting.Infrastructure.Queries
         public static string MakeSearchElementSettingSnapshotQueryString(TargetElementSetting target, bool specifyRevision)
         {
             var settingVersionTable = target == TargetElementSetting.Extraction ? "ExtractionSettingVersions" : "ValidationSettingVersions";
-            var masterKethName = target == TargetElementSetting.Extraction ? "ExtractionSettingMasterId" : "ValidationSettingMasterId";
+            var masterKeyName = target == TargetElementSetting.Extraction ? "ExtractionSettingMasterId" : "ValidationSettingMasterId";
             var snapshotTable = target switch
             {
                 TargetElementSetting.Validation => "ElementTypeSettingSnapshots",
@@ -206,7 +206,7 @@ namespace LorreVex.Setting.Infrastructure.Queries
                       snapshot.[Snapshot]
                     FROM
                       [Drafts] draft
-                      JOIN [{settingVersionTable}] version ON version.[{masterKethName}] = draft.[MasterId]
+                      JOIN [{settingVersionTable}] version ON version.[{masterKeyName}] = draft.[MasterId]
                       JOIN [{snapshotTable}] snapshot ON version.[DraftId] = snapshot.[DraftId]
                     WHERE
                       draft.[Id] = @draftId
@@ -230,7 +230,7 @@ namespace LorreVex.Setting.Infrastructure.Queries
         public static string MakeSearchPropertySettingSnapshotQueryString(TargetPropertySetting target, bool specifyRevision, bool specifyType)
         {
             var settingVersionTable = target == TargetPropertySetting.Extraction ? "ExtractionSettingVersions" : "ValidationSettingVersions";
-            var masterKethName = target == TargetPropertySetting.Extraction ? "ExtractionSettingMasterId" : "ValidationSettingMasterId";
+            var masterKeyName = target == TargetPropertySetting.Extraction ? "ExtractionSettingMasterId" : "ValidationSettingMasterId";
             var snapshotTable = target switch
             {
                 TargetPropertySetting.Mapping => "MappingSettingSnapshots",
@@ -262,7 +262,7 @@ namespace LorreVex.Setting.Infrastructure.Queries
                       snapshot.[Snapshot]
                     FROM
                       [Drafts] draft
-                      JOIN [{settingVersionTable}] version ON version.[{masterKethName}] = draft.[MasterId]
+                      JOIN [{settingVersionTable}] version ON version.[{masterKeyName}] = draft.[MasterId]
                       JOIN [{snapshotTable}] snapshot ON version.[DraftId] = snapshot.[DraftId]
                     WHERE
                       draft.[Id] = @draftId
@@ -292,7 +292,7 @@ namespace LorreVex.Setting.Infrastructure.Queries
         public static string MakeSearchUniqueKeySnapshotQueryString(TargetUniqueKeySetting target, bool specifyRevision)
         {
             var settingVersionTable = "ValidationSettingVersions";
-            var masterKethName = "ValidationSettingMasterId";
+            var masterKeyName = "ValidationSettingMasterId";
             var snapshotTable = target switch
             {
                 TargetUniqueKeySetting.CategoryComparisonFilter => "CategoryComparisonFilterSnapshots",
@@ -314,7 +314,7 @@ namespace LorreVex.Setting.Infrastructure.Queries
                       snapshot.[Snapshot]
                     FROM
                       [Drafts] draft
-                      JOIN [{settingVersionTable}] version ON version.[{masterKethName}] = draft.[MasterId]
+                      JOIN [{settingVersionTable}] version ON version.[{masterKeyName}] = draft.[MasterId]
                       JOIN [{snapshotTable}] snapshot ON version.[DraftId] = snapshot.[DraftId]
                     WHERE
                       draft.[Id] = @draftId
