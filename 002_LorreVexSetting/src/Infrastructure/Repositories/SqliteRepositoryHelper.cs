@@ -24,21 +24,17 @@ namespace LorreVex.Setting.Infrastructure.Repositories;
 /// <summary>
 /// 検査タイプ設定 repository クラスです。
 /// </summary>
-/// <workKey>drkxos816vra</workKey>
 public class SqliteRepositoryHelper : IRepositoryHelper
 {
     /// <summary>
     /// 接続文字列。
     /// </summary>
-    /// <workKey>v6j5mnrw5uq0</workKey>
     string _connectionString = string.Empty;
 
     /// <summary>
     /// 初期化を行うインスタンスです。
     /// </summary>
-    /// <workKey>7bwl87qf3acu</workKey>
     /// <param name="constr">接続文字列</param>
-    /// <value>sn6tnmhvnbyw</value>
     public SqliteRepositoryHelper(string constr)
     {
         // Rejects null, empty and whitespace-only strings, so an unusable connection string fails
@@ -64,8 +60,6 @@ public class SqliteRepositoryHelper : IRepositoryHelper
     /// <param name="propertyKey">プロパティキー</param>
     /// <param name="currentDbConnection">ネスト対応用の現存の DB 接続。（新規作成にしておきたい場合、null 指定可で）</param>
     /// <returns>検査タイプ設定</returns>
-    /// <workKey>dvu1a31zg5z9</workKey>
-    /// <value>nb36fvjee1bu</value>
     public async ValueTask<cs?> FindComparingSetting(Guid draftId, string typeKey, string propertyKey, DbConnection? currentDbConnection = null)
     {
         // With a null connection the wrapper supplies its own. Passing an existing one lets this
@@ -118,8 +112,6 @@ public class SqliteRepositoryHelper : IRepositoryHelper
     /// <param name="typeKey">種別キー</param>
     /// <param name="currentDbConnection">ネスト対応用の現存の DB 接続。（新規作成にしておきたい場合、null 指定可で）</param>
     /// <returns>検査タイプ設定</returns>
-    /// <workKey>khgksw82cvn7</workKey>
-    /// <value>tgpoyp3k3p2e</value>
     public async ValueTask<ee?> FindElementExtractionSetting(Guid draftId, string typeKey, DbConnection? currentDbConnection = null)
     {
         using var connectionMgr = new DbConnectionWrapper(currentDbConnection);
@@ -159,8 +151,6 @@ public class SqliteRepositoryHelper : IRepositoryHelper
     /// <param name="typeKey">種別キー</param>
     /// <param name="currentDbConnection">ネスト対応用の現存の DB 接続。（新規作成にしておきたい場合、null 指定可で）</param>
     /// <returns>検査タイプ設定</returns>
-    /// <workKey>c8m36g0978pn</workKey>
-    /// <value>zos0hreyi4y8</value>
     public async ValueTask<et?> FindElementTypeSetting(Guid draftId, string typeKey, DbConnection? currentDbConnection = null)
     {
         using var connectionMgr = new DbConnectionWrapper(currentDbConnection);
@@ -203,8 +193,6 @@ public class SqliteRepositoryHelper : IRepositoryHelper
     /// <param name="propertyKey">プロパティキー</param>
     /// <param name="currentDbConnection">ネスト対応用の現存の DB 接続。（新規作成にしておきたい場合、null 指定可で）</param>
     /// <returns>検査タイプ設定</returns>
-    /// <workKey>r7zut327pp6e</workKey>
-    /// <value>43or2zdr4qwz</value>
     public async ValueTask<gs?> FindGroupingSetting(Guid draftId, string typeKey, string propertyKey, DbConnection? currentDbConnection = null)
     {
         using var connectionMgr = new DbConnectionWrapper(currentDbConnection);
@@ -247,8 +235,6 @@ public class SqliteRepositoryHelper : IRepositoryHelper
     /// <param name="propertyKey">プロパティキー</param>
     /// <param name="currentDbConnection">ネスト対応用の現存の DB 接続。（新規作成にしておきたい場合、null 指定可で）</param>
     /// <returns>検査タイプ設定</returns>
-    /// <workKey>7d511e9wbvf0</workKey>
-    /// <value>8ndogciayiq1</value>
     public async ValueTask<ms?> FindMappingSetting(Guid draftId, string typeKey, string propertyKey, DbConnection? currentDbConnection = null)
     {
         using var connectionMgr = new DbConnectionWrapper(currentDbConnection);
@@ -290,8 +276,6 @@ public class SqliteRepositoryHelper : IRepositoryHelper
     /// <param name="propertyKey">プロパティキー</param>
     /// <param name="currentDbConnection">ネスト対応用の現存の DB 接続。（新規作成にしておきたい場合、null 指定可で）</param>
     /// <returns>検査タイプ設定</returns>
-    /// <workKey>u2ee8zurfztf</workKey>
-    /// <value>oj60o8gutb6s</value>
     public async ValueTask<pe?> FindPropertyExtractionSetting(Guid draftId, string typeKey, string propertyKey, DbConnection? currentDbConnection = null)
     {
         using var connectionMgr = new DbConnectionWrapper(currentDbConnection);
@@ -332,8 +316,6 @@ public class SqliteRepositoryHelper : IRepositoryHelper
     /// <param name="uniqueKey">内部ユニークキー</param>
     /// <param name="currentDbConnection">ネスト対応用の現存の DB 接続。（新規作成にしておきたい場合、null 指定可で）</param>
     /// <returns>検査タイプ設定</returns>
-    /// <workKey>htn2cvo8uo2g</workKey>
-    /// <value>77qppxjrwurg</value>
     public async ValueTask<uk?> FindCategoryComparisonFilter(Guid draftId, string uniqueKey, DbConnection? currentDbConnection = null)
     {
         using var connectionMgr = new DbConnectionWrapper(currentDbConnection);
