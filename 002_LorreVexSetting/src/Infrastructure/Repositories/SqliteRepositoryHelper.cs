@@ -9,7 +9,7 @@ using et = LorreVex.Setting.Domain.ElementTypeSettingAggregate.ElementTypeSettin
 using gs = LorreVex.Setting.Domain.GroupingSettingAggregate.GroupingSetting;
 using ms = LorreVex.Setting.Domain.MappingSettingAggregate.MappingSetting;
 using pe = LorreVex.Setting.Domain.PropertyExtractionSettingAggregate.PropertyExtractionSetting;
-using uk = LorreVex.Setting.Domain.CategoryComparisonFilterAggregate.CategoryComparisonFilter;
+using cf = LorreVex.Setting.Domain.CategoryComparisonFilterAggregate.CategoryComparisonFilter;
 using LorreVex.Setting.Domain.ComparingSettingAggregate;
 using LorreVex.Setting.Domain.ElementExtractionSettingAggregate;
 using LorreVex.Setting.Domain.ElementTypeSettingAggregate;
@@ -316,7 +316,7 @@ public class SqliteRepositoryHelper : IRepositoryHelper
     /// <param name="uniqueKey">内部ユニークキー</param>
     /// <param name="currentDbConnection">ネスト対応用の現存の DB 接続。（新規作成にしておきたい場合、null 指定可で）</param>
     /// <returns>検査タイプ設定</returns>
-    public async ValueTask<uk?> FindCategoryComparisonFilter(Guid draftId, string uniqueKey, DbConnection? currentDbConnection = null)
+    public async ValueTask<cf?> FindCategoryComparisonFilter(Guid draftId, string uniqueKey, DbConnection? currentDbConnection = null)
     {
         using var connectionMgr = new DbConnectionWrapper(currentDbConnection);
         var conn = connectionMgr.Connection;
@@ -341,8 +341,8 @@ public class SqliteRepositoryHelper : IRepositoryHelper
 
         // The filter is rebuilt from the first matching row only, under the same draft id passed
         // in.
-        var derivedObj = uk.Snapshot.Deserialize(results.First().Snapshot);
-        var d = uk.FromSnapshot(draftId, derivedObj);
+        var derivedObj = cf.Snapshot.Deserialize(results.First().Snapshot);
+        var d = cf.FromSnapshot(draftId, derivedObj);
 
         return d;
     }
