@@ -97,9 +97,7 @@ public class SqliteRepositoryHelper : IRepositoryHelper
         var derivedObj = cs.Snapshot.Deserialize(results.First().Snapshot);
         // The aggregate takes its draft id from the argument, not from the snapshot, so the result
         // is always tied to the draft that was asked for.
-        var d = cs.FromSnapshot(draftId, derivedObj);
-
-        return d;
+        return cs.FromSnapshot(draftId, derivedObj);
     }
 
     /// <summary>
@@ -136,9 +134,7 @@ public class SqliteRepositoryHelper : IRepositoryHelper
 
         // Same first-row rule as above: extra matches are ignored.
         var derivedObj = ee.Snapshot.Deserialize(results.First().Snapshot);
-        var d = ee.FromSnapshot(draftId, derivedObj);
-
-        return d;
+        return ee.FromSnapshot(draftId, derivedObj);
     }
 
     /// <summary>
@@ -177,9 +173,7 @@ public class SqliteRepositoryHelper : IRepositoryHelper
         // Deserialized with the element type setting's own Snapshot type, which has to match what
         // the Validation target returns.
         var derivedObj = et.Snapshot.Deserialize(results.First().Snapshot);
-        var d = et.FromSnapshot(draftId, derivedObj);
-
-        return d;
+        return et.FromSnapshot(draftId, derivedObj);
     }
 
     /// <summary>
@@ -219,9 +213,7 @@ public class SqliteRepositoryHelper : IRepositoryHelper
         // A row found here but holding an unreadable snapshot fails inside Deserialize rather than
         // returning null.
         var derivedObj = gs.Snapshot.Deserialize(results.First().Snapshot);
-        var d = gs.FromSnapshot(draftId, derivedObj);
-
-        return d;
+        return gs.FromSnapshot(draftId, derivedObj);
     }
 
     /// <summary>
@@ -260,9 +252,7 @@ public class SqliteRepositoryHelper : IRepositoryHelper
         }
 
         var derivedObj = ms.Snapshot.Deserialize(results.First().Snapshot);
-        var d = ms.FromSnapshot(draftId, derivedObj);
-
-        return d;
+        return ms.FromSnapshot(draftId, derivedObj);
     }
 
     /// <summary>
@@ -301,9 +291,7 @@ public class SqliteRepositoryHelper : IRepositoryHelper
         }
 
         var derivedObj = pe.Snapshot.Deserialize(results.First().Snapshot);
-        var d = pe.FromSnapshot(draftId, derivedObj);
-
-        return d;
+        return pe.FromSnapshot(draftId, derivedObj);
     }
 
     /// <summary>
@@ -342,8 +330,6 @@ public class SqliteRepositoryHelper : IRepositoryHelper
         // The filter is rebuilt from the first matching row only, under the same draft id passed
         // in.
         var derivedObj = cf.Snapshot.Deserialize(results.First().Snapshot);
-        var d = cf.FromSnapshot(draftId, derivedObj);
-
-        return d;
+        return cf.FromSnapshot(draftId, derivedObj);
     }
 }
