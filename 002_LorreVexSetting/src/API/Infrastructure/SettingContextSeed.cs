@@ -31,8 +31,7 @@ namespace LorreVex.Setting.API.Infrastructure
                 var str = reader.Value.ToString();
                 // Matches on display name, so the JSON text must equal a LogicCategory display
                 // name exactly.
-                var cate = Enumeration.FromDisplayName<LogicCategory>(str);
-                return cate;
+                return Enumeration.FromDisplayName<LogicCategory>(str);
             }
 
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
@@ -51,8 +50,7 @@ namespace LorreVex.Setting.API.Infrastructure
             public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
             {
                 var str = reader.Value.ToString();
-                var cate = Enumeration.FromDisplayName<ValueType>(str);
-                return cate;
+                return Enumeration.FromDisplayName<ValueType>(str);
             }
 
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
@@ -70,8 +68,7 @@ namespace LorreVex.Setting.API.Infrastructure
             public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
             {
                 var str = reader.Value.ToString();
-                var cate = Enumeration.FromDisplayName<ParameterType>(str);
-                return cate;
+                return Enumeration.FromDisplayName<ParameterType>(str);
             }
 
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
@@ -92,8 +89,7 @@ namespace LorreVex.Setting.API.Infrastructure
                 // Templates may write the type in lower camel case; only the first letter is
                 // raised, e.g. "someType" becomes "SomeType". An empty string throws here.
                 str = char.ToUpper(str[0]) + str.Substring(1);
-                var cate = Enumeration.FromDisplayName<GroupingLogicType>(str);
-                return cate;
+                return Enumeration.FromDisplayName<GroupingLogicType>(str);
             }
 
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
