@@ -143,11 +143,11 @@ public class CustomizeTableHandler
 		// int.MaxValue makes it the latest. For example, a latest version of 5 with a request for
 		// 7 gives 5, and a request for 3 gives 3. First throws if no stored version carries that
 		// number.
-		var versionString = Math.Min(version, (int?)target?.version ?? int.MaxValue);
+		var versionString = Math.Min(version, target?.version ?? int.MaxValue);
 		var draftId = master.Versions.First(x => x.Version == versionString).DraftId;
 		var draft = await _draftRepository.GetAsync(draftId);
 
-		note.Note(master, draft, (int?)target?.revision);
+		note.Note(master, draft, target?.revision);
 	}
 
 	private async Task NoteValidationSetting(WritingNote note, ValidationConfiguration configuration, (Draft? draft, int? version) target)
@@ -165,11 +165,11 @@ public class CustomizeTableHandler
 		var version = master.Version;
 		// Same clamping as for the validation setting: a requested version above the latest falls
 		// back to the latest, and First throws when that version number is absent from the master.
-		var versionString = Math.Min(version, (int?)target?.version ?? int.MaxValue);
+		var versionString = Math.Min(version, target?.version ?? int.MaxValue);
 		var draftId = master.Versions.First(x => x.Version == versionString).DraftId;
 		var draft = await _draftRepository.GetAsync(draftId);
 
-		note.Note(side, master, draft, (int?)target?.revision);
+		note.Note(side, master, draft, target?.revision);
 	}
 
 	private async Task NoteExtractionSetting(WritingNote note, ValidationConfiguration configuration, (Draft? draft, int? version) target, ModelSide side)
