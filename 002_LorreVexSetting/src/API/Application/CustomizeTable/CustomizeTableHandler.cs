@@ -136,15 +136,15 @@ public class CustomizeTableHandler
 
 	private async Task NoteValidationSetting(WritingNote note, ValidationConfiguration configuration, (int? version, int? revision)? target)
 	{
-		var targetVersion = configuration.ValidationSettingId;
-		var master = await _validationSettingMasterRepository.GetAsync(targetVersion);
+		var masterId = configuration.ValidationSettingId;
+		var master = await _validationSettingMasterRepository.GetAsync(masterId);
 		var version = master.Version;
 		// Picks the lower of the master's latest version and the requested one; with no target,
 		// int.MaxValue makes it the latest. For example, a latest version of 5 with a request for
 		// 7 gives 5, and a request for 3 gives 3. First throws if no stored version carries that
 		// number.
-		var versionString = Math.Min(version, target?.version ?? int.MaxValue);
-		var draftId = master.Versions.First(x => x.Version == versionString).DraftId;
+		var selectedVersion = Math.Min(version, target?.version ?? int.MaxValue);
+		var draftId = master.Versions.First(x => x.Version == selectedVersion).DraftId;
 		var draft = await _draftRepository.GetAsync(draftId);
 
 		note.Note(master, draft, target?.revision);
@@ -152,21 +152,21 @@ public class CustomizeTableHandler
 
 	private async Task NoteValidationSetting(WritingNote note, ValidationConfiguration configuration, (Draft? draft, int? version) target)
 	{
-		var targetVersion = configuration.ValidationSettingId;
-		var master = await _validationSettingMasterRepository.GetAsync(targetVersion);
+		var masterId = configuration.ValidationSettingId;
+		var master = await _validationSettingMasterRepository.GetAsync(masterId);
 
 		note.Note(master, target.draft, target.version);
 	}
 
 	private async Task NoteExtractionSetting(WritingNote note, ValidationConfiguration configuration, (int? version, int? revision)? target, ModelSide side)
 	{
-		var targetVersion = side == ModelSide.First ? configuration.FirstModelExtractionSettingId : configuration.SecondModelExtractionSettingId;
-		var master = await _extractionSettingMasterRepository.GetAsync(targetVersion);
+		var masterId = side == ModelSide.First ? configuration.FirstModelExtractionSettingId : configuration.SecondModelExtractionSettingId;
+		var master = await _extractionSettingMasterRepository.GetAsync(masterId);
 		var version = master.Version;
 		// Same clamping as for the validation setting: a requested version above the latest falls
 		// back to the latest, and First throws when that version number is absent from the master.
-		var versionString = Math.Min(version, target?.version ?? int.MaxValue);
-		var draftId = master.Versions.First(x => x.Version == versionString).DraftId;
+		var selectedVersion = Math.Min(version, target?.version ?? int.MaxValue);
+		var draftId = master.Versions.First(x => x.Version == selectedVersion).DraftId;
 		var draft = await _draftRepository.GetAsync(draftId);
 
 		note.Note(side, master, draft, target?.revision);
@@ -174,8 +174,8 @@ public class CustomizeTableHandler
 
 	private async Task NoteExtractionSetting(WritingNote note, ValidationConfiguration configuration, (Draft? draft, int? version) target, ModelSide side)
 	{
-		var targetVersion = side == ModelSide.First ? configuration.FirstModelExtractionSettingId : configuration.SecondModelExtractionSettingId;
-		var master = await _extractionSettingMasterRepository.GetAsync(targetVersion);
+		var masterId = side == ModelSide.First ? configuration.FirstModelExtractionSettingId : configuration.SecondModelExtractionSettingId;
+		var master = await _extractionSettingMasterRepository.GetAsync(masterId);
 
 		note.Note(side, master, target.draft, target.version);
 	}
