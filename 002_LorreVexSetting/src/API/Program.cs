@@ -57,7 +57,7 @@ namespace LorreVex.Setting.API
             {
                 // Migrating or seeding failed before the batch could start.
                 BatchFuncs.WriteLog($"[ERROR] CreateSettingCache setup failed ({e.Message})\n{e.StackTrace}", false);
-                return 2;
+                return (int)BatchResults.ErrorExit;
             }
             using (batchController)
             {

@@ -85,7 +85,7 @@ namespace LorreVex.Setting.API.Controllers
                 await BatchFuncs.RunGetDataAndOutputJsonTask(_snapshotQueries.GetComparingSettings(draft.Id, draft.Revision, _dbConnection),
                     BatchFuncs.GetCacheJsPath(outputDir, "comparingSettings"), "CV_COMPARING_SETTING_CACHE=");
                 // Success code; it is logged before returning.
-                const int returnValue = 0;
+                const int returnValue = (int)BatchResults.Success;
                 BatchFuncs.WriteLog($"- CreateSettingCache done (code: {returnValue})", true); 
                 return returnValue;
             }
@@ -94,7 +94,7 @@ namespace LorreVex.Setting.API.Controllers
                 // Any failure, including a missing draft, is logged with its stack trace and
                 // reported as code 2.
                 BatchFuncs.WriteLog($"[ERROR] CreateCache failed ({e.Message})\n{e.StackTrace}", false);
-                return 2;
+                return (int)BatchResults.ErrorExit;
             }
         }
 
