@@ -103,9 +103,9 @@ public class SqliteLogicQueries : ILogicQueries
     /// </summary>
     public async Task<IEnumerable<CompareLogic>> GetCompareLogics(DbConnection currentDbConnection = null)
     {
-        var simpleGroupingLogics = await GetLogics("Compare", currentDbConnection);
+        var compareLogics = await GetLogics("Compare", currentDbConnection);
 
-        return simpleGroupingLogics.Select(x => new CompareLogic()
+        return compareLogics.Select(x => new CompareLogic()
         {
             Id = x.Id,
             TargetType = x.TargetType,
