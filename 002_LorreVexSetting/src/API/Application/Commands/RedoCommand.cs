@@ -87,7 +87,7 @@ namespace LorreVex.Setting.API.Application.Commands
         /// </summary>
         public async Task<UndoRedoResult> Handle(RedoCommand request, CancellationToken cancellationToken)
         {
-            var result = await _applicationService.Edit(request.DraftId, async draft =>
+            return await _applicationService.Edit(request.DraftId, async draft =>
             {
                 var currentSequence = _eventRepository.GetCurrentSequence(draft.Id);
                 // The stop point is the event just before the first non-draft event after
@@ -149,7 +149,6 @@ namespace LorreVex.Setting.API.Application.Commands
 
                 return new UndoRedoResult(new DTO.Draft(draft), currentSequence, events);
             }, cancellationToken);
-            return result;
         }
 
         /// <summary>

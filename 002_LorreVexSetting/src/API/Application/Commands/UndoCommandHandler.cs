@@ -74,7 +74,7 @@ public class UndoCommandHandler : IRequestHandler<UndoCommand, UndoRedoResult>
 
     public async Task<UndoRedoResult> Handle(UndoCommand request, CancellationToken cancellationToken)
     {
-        var result = await _applicationService.Edit(request.DraftId, async draft =>
+        return await _applicationService.Edit(request.DraftId, async draft =>
         {
             var currentSequence = _eventRepository.GetCurrentSequence(draft.Id);
             // The target is the latest non-draft event at or before the requested sequence,
@@ -134,8 +134,6 @@ public class UndoCommandHandler : IRequestHandler<UndoCommand, UndoRedoResult>
                 events
             );
         }, cancellationToken);
-
-        return result;
     }
 
     /// <summary>

@@ -207,11 +207,9 @@ public class ConfigurationFileExporter
         }
 
         var customizeUtilityDraft = await GetCustomizeUtilityDraft(configuration, customizeUtility?.DraftId);
-        var result = await _customizeUtilityHandler.Export(
+        return await _customizeUtilityHandler.Export(
             configuration,
             (customizeUtilityDraft, customizeUtility?.Version));
-
-        return result;
     }
 
     /// <summary>
