@@ -94,10 +94,10 @@ public class SqliteRepositoryHelper : IRepositoryHelper
 
         // Only the first row is used. If the query ever returns several rows, the rest are dropped
         // silently, and which row comes first depends on the query's ordering.
-        var derivedObj = cs.Snapshot.Deserialize(results.First().Snapshot);
+        var snapshot = cs.Snapshot.Deserialize(results.First().Snapshot);
         // The aggregate takes its draft id from the argument, not from the snapshot, so the result
         // is always tied to the draft that was asked for.
-        return cs.FromSnapshot(draftId, derivedObj);
+        return cs.FromSnapshot(draftId, snapshot);
     }
 
     /// <summary>
@@ -133,8 +133,8 @@ public class SqliteRepositoryHelper : IRepositoryHelper
         }
 
         // Same first-row rule as above: extra matches are ignored.
-        var derivedObj = ee.Snapshot.Deserialize(results.First().Snapshot);
-        return ee.FromSnapshot(draftId, derivedObj);
+        var snapshot = ee.Snapshot.Deserialize(results.First().Snapshot);
+        return ee.FromSnapshot(draftId, snapshot);
     }
 
     /// <summary>
@@ -172,8 +172,8 @@ public class SqliteRepositoryHelper : IRepositoryHelper
 
         // Deserialized with the element type setting's own Snapshot type, which has to match what
         // the Validation target returns.
-        var derivedObj = et.Snapshot.Deserialize(results.First().Snapshot);
-        return et.FromSnapshot(draftId, derivedObj);
+        var snapshot = et.Snapshot.Deserialize(results.First().Snapshot);
+        return et.FromSnapshot(draftId, snapshot);
     }
 
     /// <summary>
@@ -212,8 +212,8 @@ public class SqliteRepositoryHelper : IRepositoryHelper
 
         // A row found here but holding an unreadable snapshot fails inside Deserialize rather than
         // returning null.
-        var derivedObj = gs.Snapshot.Deserialize(results.First().Snapshot);
-        return gs.FromSnapshot(draftId, derivedObj);
+        var snapshot = gs.Snapshot.Deserialize(results.First().Snapshot);
+        return gs.FromSnapshot(draftId, snapshot);
     }
 
     /// <summary>
@@ -251,8 +251,8 @@ public class SqliteRepositoryHelper : IRepositoryHelper
             return null;
         }
 
-        var derivedObj = ms.Snapshot.Deserialize(results.First().Snapshot);
-        return ms.FromSnapshot(draftId, derivedObj);
+        var snapshot = ms.Snapshot.Deserialize(results.First().Snapshot);
+        return ms.FromSnapshot(draftId, snapshot);
     }
 
     /// <summary>
@@ -290,8 +290,8 @@ public class SqliteRepositoryHelper : IRepositoryHelper
             return null;
         }
 
-        var derivedObj = pe.Snapshot.Deserialize(results.First().Snapshot);
-        return pe.FromSnapshot(draftId, derivedObj);
+        var snapshot = pe.Snapshot.Deserialize(results.First().Snapshot);
+        return pe.FromSnapshot(draftId, snapshot);
     }
 
     /// <summary>
@@ -329,7 +329,7 @@ public class SqliteRepositoryHelper : IRepositoryHelper
 
         // The filter is rebuilt from the first matching row only, under the same draft id passed
         // in.
-        var derivedObj = cf.Snapshot.Deserialize(results.First().Snapshot);
-        return cf.FromSnapshot(draftId, derivedObj);
+        var snapshot = cf.Snapshot.Deserialize(results.First().Snapshot);
+        return cf.FromSnapshot(draftId, snapshot);
     }
 }
