@@ -59,11 +59,11 @@ public class PropertyExtractionSettingRepository : IPropertyExtractionSettingRep
         // returned unchanged.
         if (domainEvents.Any())
         {
-            var preEvent = domainEvents.First();
+            var firstEvent = domainEvents.First();
             var lastEvent = domainEvents.Last();
             // A snapshot can describe only one revision, so every event in the batch must share
             // the first event's base revision.
-            if (preEvent.BaseRevision == lastEvent.BaseRevision)
+            if (firstEvent.BaseRevision == lastEvent.BaseRevision)
             {
                 // The snapshot is stored under the revision the events produce, e.g. events on
                 // base revision 4 yield snapshot revision 5.
@@ -107,9 +107,9 @@ public class PropertyExtractionSettingRepository : IPropertyExtractionSettingRep
         _eventRepository.AddEvents(domainEvents.Select(x => new EventEntity(x)));
         if (domainEvents.Any())
         {
-            var preEvent = domainEvents.First();
+            var firstEvent = domainEvents.First();
             var lastEvent = domainEvents.Last();
-            if (preEvent.BaseRevision == lastEvent.BaseRevision)
+            if (firstEvent.BaseRevision == lastEvent.BaseRevision)
             {
                 // A snapshot is identified by draft, resulting revision, element type and
                 // property, so a repeated update within one revision overwrites it.
