@@ -31,15 +31,15 @@ public class GroupingSettingRepository : IGroupingSettingRepository
     {
         // Every domain event must implement IConfigurationDomainEvent, or the cast throws while
         // the events are being read.
-        var eventEntities = setting.DomainEvents.Cast<IConfigurationDomainEvent>();
+        var domainEvents = setting.DomainEvents.Cast<IConfigurationDomainEvent>();
         // Events are staged first, so trimming the redo branch and moving the draft cursor happen
         // even when no snapshot is written.
-        _eventRepository.AddEvents(eventEntities.Select(x => new EventEntity(x)));
+        _eventRepository.AddEvents(domainEvents.Select(x => new EventEntity(x)));
 
-        if (eventEntities.Any())
+        if (domainEvents.Any())
         {
-            var firstEvent = eventEntities.First();
-            var lastEvent = eventEntities.Last();
+            var firstEvent = domainEvents.First();
+            var lastEvent = domainEvents.Last();
             // A save may cover only one base revision. Events from two revisions would need more
             // than one snapshot, so the save is refused.
             if (firstEvent.BaseRevision == lastEvent.BaseRevision)
@@ -66,13 +66,13 @@ public class GroupingSettingRepository : IGroupingSettingRepository
 
     public void Update(GroupingSetting setting)
     {
-        var eventEntities = setting.DomainEvents.Cast<IConfigurationDomainEvent>();
-        _eventRepository.AddEvents(eventEntities.Select(x => new EventEntity(x)));
+        var domainEvents = setting.DomainEvents.Cast<IConfigurationDomainEvent>();
+        _eventRepository.AddEvents(domainEvents.Select(x => new EventEntity(x)));
 
-        if (eventEntities.Any())
+        if (domainEvents.Any())
         {
-            var firstEvent = eventEntities.First();
-            var lastEvent = eventEntities.Last();
+            var firstEvent = domainEvents.First();
+            var lastEvent = domainEvents.Last();
             if (firstEvent.BaseRevision == lastEvent.BaseRevision)
             {
                 // Repeated saves within one revision overwrite that revision's snapshot instead of

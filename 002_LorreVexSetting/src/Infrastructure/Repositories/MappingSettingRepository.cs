@@ -30,15 +30,15 @@ public class MappingSettingRepository : IMappingSettingRepository
     public MappingSetting Add(MappingSetting setting)
     {
         // The cast throws if any domain event does not implement IConfigurationDomainEvent.
-        var eventEntities = setting.DomainEvents.Cast<IConfigurationDomainEvent>();
+        var domainEvents = setting.DomainEvents.Cast<IConfigurationDomainEvent>();
         // Events are staged before the snapshot, which trims the redo branch and advances the
         // draft cursor.
-        _eventRepository.AddEvents(eventEntities.Select(x => new EventEntity(x)));
+        _eventRepository.AddEvents(domainEvents.Select(x => new EventEntity(x)));
 
-        if (eventEntities.Any())
+        if (domainEvents.Any())
         {
-            var firstEvent = eventEntities.First();
-            var lastEvent = eventEntities.Last();
+            var firstEvent = domainEvents.First();
+            var lastEvent = domainEvents.Last();
             // All events in one save must share a base revision, because only one snapshot
             // revision is written.
             if (firstEvent.BaseRevision == lastEvent.BaseRevision)
@@ -65,13 +65,13 @@ public class MappingSettingRepository : IMappingSettingRepository
 
     public void Update(MappingSetting setting)
     {
-        var eventEntities = setting.DomainEvents.Cast<IConfigurationDomainEvent>();
-        _eventRepository.AddEvents(eventEntities.Select(x => new EventEntity(x)));
+        var domainEvents = setting.DomainEvents.Cast<IConfigurationDomainEvent>();
+        _eventRepository.AddEvents(domainEvents.Select(x => new EventEntity(x)));
 
-        if (eventEntities.Any())
+        if (domainEvents.Any())
         {
-            var firstEvent = eventEntities.First();
-            var lastEvent = eventEntities.Last();
+            var firstEvent = domainEvents.First();
+            var lastEvent = domainEvents.Last();
             if (firstEvent.BaseRevision == lastEvent.BaseRevision)
             {
                 // Looks up the snapshot for this draft, element type and property at the produced
