@@ -23,11 +23,11 @@ namespace LorreVex.Setting.API.Application.CustomizeTable {
         }
 
         public async Task Write(WritingNote note, ModelSide side) {
-            var (_, setId, draftRevision) = note.GetExtractionSettingSearchInfo(side);
+            var (_, modelDraftId, draftRevision) = note.GetExtractionSettingSearchInfo(side);
 
             // Settings whose type is not already in the note are skipped, so element type rows
             // must be noted before this runs.
-            var extractionSettings = await _queries.SearchElementExtractionSettingSnapshot(setId, draftRevision, null);
+            var extractionSettings = await _queries.SearchElementExtractionSettingSnapshot(modelDraftId, draftRevision, null);
             foreach (var es in extractionSettings) {
                 if (note.ElementType.ContainsKey(es.TypeKey)) {
                     var elementType = note.ElementType[es.TypeKey];

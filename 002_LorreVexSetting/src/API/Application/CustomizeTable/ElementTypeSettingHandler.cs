@@ -26,8 +26,8 @@ namespace LorreVex.Setting.API.Application.CustomizeTable {
         }
 
         public async Task Write(WritingNote note) {
-            var (_, setId, revision) = note.GetValidationSettingSearchInfo();
-            var typeSettings = await _queries.SearchElementTypeSettingSnapshot(setId, revision, null);
+            var (_, modelDraftId, revision) = note.GetValidationSettingSearchInfo();
+            var typeSettings = await _queries.SearchElementTypeSettingSnapshot(modelDraftId, revision, null);
             foreach (var ts in typeSettings) {
                 if (note.ElementType.ContainsKey(ts.TypeKey)) {
                     // The stored value is the enumeration value; the table carries its name, which

@@ -39,8 +39,8 @@ namespace LorreVex.Setting.API.Application.CustomizeTable {
         }
 
         public async Task Write(WritingNote note) {
-            var (_, setId, revision) = note.GetValidationSettingSearchInfo();
-            var groupingSettings = await _queries.SearchGroupingSettingSnapshot(setId, revision, null, null);
+            var (_, modelDraftId, revision) = note.GetValidationSettingSearchInfo();
+            var groupingSettings = await _queries.SearchGroupingSettingSnapshot(modelDraftId, revision, null, null);
             foreach (var gs in groupingSettings) {
                 // Only properties already noted get columns, so element type and property rows
                 // must be written first.
