@@ -169,29 +169,25 @@ namespace LorreVex.Setting.API.Application.CustomizeTable {
         private async Task<ILogicSettingData> ParseGroupingLogic(ReadingNote note, CustomizeTableRecord record, Property property) {
             // Grouping and group comparison are both parsed as Compare logic, checked against the
             // value type of the property.
-            var logic = await _logicHandler.Parse(note, LogicCategory.Compare, property.ValueType, record.FilterGroupingLogic,
+            return await _logicHandler.Parse(note, LogicCategory.Compare, property.ValueType, record.FilterGroupingLogic,
                 record.FilterGroupingTolerance);
-            return logic;
         }
 
         private async Task<ILogicSettingData> ParseGroupingComparingLogic(ReadingNote note, CustomizeTableRecord record,
             Property property) {
-            var logic = await _logicHandler.Parse(note, LogicCategory.Compare, property.ValueType, record.FilterCompareLogic,
+            return await _logicHandler.Parse(note, LogicCategory.Compare, property.ValueType, record.FilterCompareLogic,
                 record.FilterCompareTolerance);
-            return logic;
         }
 
         private async Task<ILogicSettingData> ParseSortLogicForFirstModel(ReadingNote note, CustomizeTableRecord record,
             Property property) {
             // Sort logic carries no tolerance column, so only the logic text is passed.
-            var logic = await _logicHandler.Parse(note, LogicCategory.Sort, property.ValueType, record.FilterSortLogicSource);
-            return logic;
+            return await _logicHandler.Parse(note, LogicCategory.Sort, property.ValueType, record.FilterSortLogicSource);
         }
 
         private async Task<ILogicSettingData> ParseSortLogicForSecondModel(ReadingNote note, CustomizeTableRecord record,
             Property property) {
-            var logic = await _logicHandler.Parse(note, LogicCategory.Sort, property.ValueType, record.FilterSortLogicTarget);
-            return logic;
+            return await _logicHandler.Parse(note, LogicCategory.Sort, property.ValueType, record.FilterSortLogicTarget);
         }
     }
 }
