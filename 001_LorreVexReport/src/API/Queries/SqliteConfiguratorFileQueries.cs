@@ -85,7 +85,7 @@ namespace LorreVex.Report.API.Queries
 
                 // Rows come back unaggregated, one per stored category row, in no guaranteed
                 // order.
-                dynamic typeSummaries = await connection.QueryAsync(
+                dynamic categorySummaries = await connection.QueryAsync(
                     @"
                     SELECT
                       ElementType,
@@ -100,7 +100,7 @@ namespace LorreVex.Report.API.Queries
                     ", new { configuratorFileId = configuratorFileId.ToString().ToUpper() });
 
                 var summaries = new List<CategorySummary>();
-                foreach (var item in typeSummaries)
+                foreach (var item in categorySummaries)
                 {
                     summaries.Add(new CategorySummary
                     {
@@ -129,7 +129,7 @@ namespace LorreVex.Report.API.Queries
                 // The ifnull to '-' lets pairs with a missing first or second component still join
                 // their type, geometry and B-rep summaries, since a plain equality on NULL never
                 // matches. It also assumes no real component id is '-'.
-                dynamic typeSummaries = await connection.QueryAsync(
+                dynamic componentSummaryRows = await connection.QueryAsync(
                     @"
                     SELECT
                       componentSummary.[ConfiguratorFileId] AS ConfiguratorFileId,
@@ -179,13 +179,13 @@ namespace LorreVex.Report.API.Queries
                 // entry; the sets track what has already been added, so duplicates from the join
                 // fan-out are counted once.
                 Dictionary<string, ComponentSummary> summaries = new Dictionary<string, ComponentSummary>();
-                HashSet<string> processedComponentResultIds = new HashSet<string>();
                 HashSet<string> processedTypeSummaries = new HashSet<string>();
                 HashSet<string> processedGeomDiffTypeSummaries = new HashSet<string>();
+                HashSet<string> processedBrepAttrTypeSummaries = new HashSet<string>();
 
-                foreach (var item in typeSummaries)
+                foreach (var item in componentSummaryRows)
                 {
-                    SetComponentSummary(item, summaries, processedComponentResultIds, processedTypeSummaries, processedGeomDiffTypeSummaries);
+                    SetComponentSummary(item, summaries, processedTypeSummaries, processedGeomDiffTypeSummaries, processedBrepAttrTypeSummaries);
                 }
 
                 // Only merged entries are returned; a file with no component summaries gives an
