@@ -94,7 +94,7 @@ public static class DbContextBulkExtentions
                     ownedNavigationCommand.Command.Parameters[$"@{ownedNavigationCommand.ForeignKey.Name}"].Value =
                         command.Parameters[$"@{foreignKeyProperty.Name}"].Value;
 
-                    var value = ownedNavigationCommand.Type.GetValue(entity);
+                    var value = ownedNavigationCommand.PropertyInfo.GetValue(entity);
                     // Collections recurse through BulkInsert and single references through
                     // BulkInsertOne; dynamic lets T be the runtime element type. An optional owned
                     // reference that is null has no row to write.
@@ -102,10 +102,10 @@ public static class DbContextBulkExtentions
                         continue;
                     if (value is IEnumerable<object>)
                         BulkInsert(context, (dynamic)value, ownedNavigationCommand.Command,
-                            ownedNavigationCommand.Type.Name, entityType);
+                            ownedNavigationCommand.PropertyInfo.Name, entityType);
                     else
                         BulkInsertOne(context, (dynamic)value, ownedNavigationCommand.Command,
-                            ownedNavigationCommand.Type.Name, entityType);
+                            ownedNavigationCommand.PropertyInfo.Name, entityType);
                 }
             }
         }
@@ -129,15 +129,15 @@ public static class DbContextBulkExtentions
     /// </summary>
     struct OwnedTypeCommand
     {
-        public OwnedTypeCommand(System.Reflection.PropertyInfo type, DbCommand command, IProperty foreignKey)
+        public OwnedTypeCommand(System.Reflection.PropertyInfo propertyInfo, DbCommand command, IProperty foreignKey)
         {
-            Type = type;
+            PropertyInfo = propertyInfo;
             Command = command;
             ForeignKey = foreignKey;
         }
 
         public IProperty ForeignKey { get; }
         public DbCommand Command { get; }
-        public System.Reflection.PropertyInfo Type { get; }
+        public System.Reflection.PropertyInfo PropertyInfo { get; }
     }
 }

@@ -24,8 +24,8 @@ namespace LorreVex.Report.API.Application
         private Dictionary<string, Element> _secondElements = new Dictionary<string, Element>();
         private Dictionary<int, Instance> _firstInstances = new Dictionary<int, Instance>();
         private Dictionary<int, Instance> _secondInstances = new Dictionary<int, Instance>();
-        private Dictionary<string, ComponentPair> _componentPairs1 = new Dictionary<string, ComponentPair>();
-        private Dictionary<string, ComponentPair> _componentPairs2 = new Dictionary<string, ComponentPair>();
+        private Dictionary<string, ComponentPair> _componentPairsByFirstEnfId = new Dictionary<string, ComponentPair>();
+        private Dictionary<string, ComponentPair> _componentPairsBySecondEnfId = new Dictionary<string, ComponentPair>();
 
         /// <summary>
         /// Caching a component whose EnfId is already present on that side replaces the earlier one
@@ -60,8 +60,8 @@ namespace LorreVex.Report.API.Application
         /// </summary>
         public void Cache(string firstEnfId, string secondEnfId, ComponentPair componentPair)
         {
-            _componentPairs1[firstEnfId] = componentPair;
-            _componentPairs2[secondEnfId] = componentPair;
+            _componentPairsByFirstEnfId[firstEnfId] = componentPair;
+            _componentPairsBySecondEnfId[secondEnfId] = componentPair;
         }
 
         /// <summary>
@@ -99,7 +99,7 @@ namespace LorreVex.Report.API.Application
 
         public ComponentPair? GetComponentPair(string firstEnfId)
         {
-            if (_componentPairs1.TryGetValue(firstEnfId, out var value))
+            if (_componentPairsByFirstEnfId.TryGetValue(firstEnfId, out var value))
             {
                 return value;
             }
@@ -108,7 +108,7 @@ namespace LorreVex.Report.API.Application
 
         public ComponentPair? GetComponentPairBySecondEnfId(string secondEnfId)
         {
-            if (_componentPairs2.TryGetValue(secondEnfId, out var value))
+            if (_componentPairsBySecondEnfId.TryGetValue(secondEnfId, out var value))
             {
                 return value;
             }

@@ -688,13 +688,13 @@ namespace LorreVex.Report.API.Controllers
 
     private string GetArgumentValue(string shortName)
     {
-      var optionAArgument = _commandLineApp.Options.FirstOrDefault(x => x.ShortName == shortName);
-      if (!optionAArgument.HasValue())
+      var option = _commandLineApp.Options.FirstOrDefault(x => x.ShortName == shortName);
+      if (!option.HasValue())
       {
         throw new Exception($"argument -{shortName} is not set.");
       }
 
-      return optionAArgument.Value();
+      return option.Value();
     }
   }
 }
