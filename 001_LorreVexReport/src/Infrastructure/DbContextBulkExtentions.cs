@@ -22,7 +22,7 @@ public static class DbContextBulkExtentions
         
         foreach (var property in properties)
         {
-            var param = new SqliteParameter($"@{property.Name}", (object)property.ClrType);
+            var param = new SqliteParameter($"@{property.Name}", property.ClrType);
             command.Parameters.Add(param);
         }
 
