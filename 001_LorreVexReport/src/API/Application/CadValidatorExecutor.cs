@@ -96,9 +96,7 @@ namespace LorreVex.Report.API.Application
             process.StartInfo.ArgumentList.Add("-c" + outputProfilePath);
             process.StartInfo.ArgumentList.Add("-l" + logPath);
 
-            var rc = executeProcessAndOutputLog(process, workFolder, "UpdatePreview");
-
-            return rc;
+            return executeProcessAndOutputLog(process, workFolder, "UpdatePreview");
         }
 
         public Task CalculateScoresForPairElements(string asfalisModuleFolder, string workFolder,
@@ -160,9 +158,7 @@ namespace LorreVex.Report.API.Application
             process.StartInfo.ArgumentList.Add("-c" + profile);
             process.StartInfo.ArgumentList.Add("-l" + logPath);
 
-            var rc = executeProcessAndOutputLog(process, workFolder, "CalculateScoresForPairElements");
-
-            return rc;
+            return executeProcessAndOutputLog(process, workFolder, "CalculateScoresForPairElements");
         }
 
         private int executeProcessAndOutputLog(Process process, string workFolder, string taskNameForLog)

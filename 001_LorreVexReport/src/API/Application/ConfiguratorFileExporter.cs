@@ -80,8 +80,7 @@ namespace LorreVex.Report.API.Application
             var configuratorFile = await _configuratorFileRepository.GetAsync(configuratorFileId);
             var previewData = await _previewDataHandler.Export(configuratorFile);
 
-            var configuratorFileAsByte = JsonSerializer.Serialize(previewData, StandardResolver.ExcludeNullCamelCase);
-            return configuratorFileAsByte;
+            return JsonSerializer.Serialize(previewData, StandardResolver.ExcludeNullCamelCase);
         }
     }
 }

@@ -56,9 +56,7 @@ namespace LorreVex.Report.API.Application
 
             var componentSummaries = await _queries.GetComponentSummaries(configuratorFileId);
 
-            var mappingScores = await CalculateMappingScores(firstProperties, secondProperties, mappingSettingLogicSnippets, workFolder, asfalisModuleFolder, componentSummaries);
-
-            return mappingScores;
+            return await CalculateMappingScores(firstProperties, secondProperties, mappingSettingLogicSnippets, workFolder, asfalisModuleFolder, componentSummaries);
         }
 
         public async Task<IEnumerable<MappingScore>> GetComponentMappingScores(Guid configuratorFileId, Guid firstComponentId, Guid secondComponentId,
@@ -71,9 +69,7 @@ namespace LorreVex.Report.API.Application
             // summaries, so no element map file is written.
             var mappingSettingLogicSnippets = (await _settingServiceQueries.GetMappingSettingLogicSnippets(settingServiceUrl, draft.DraftId, draftRevision, "Component")).ToDictionary(x => x.PropertyKey, x => x);
 
-            var mappingScores = await CalculateMappingScores(firstProperties, secondProperties, mappingSettingLogicSnippets, workFolder, asfalisModuleFolder);
-
-            return mappingScores;
+            return await CalculateMappingScores(firstProperties, secondProperties, mappingSettingLogicSnippets, workFolder, asfalisModuleFolder);
         }
 
         private async Task<IEnumerable<MappingScore>> CalculateMappingScores(Dictionary<string, Property> firstProperties, Dictionary<string, Property> secondProperties,
@@ -101,8 +97,7 @@ namespace LorreVex.Report.API.Application
             // before this point.
             using (var stream = File.Open(pairElementsScoresPath, FileMode.Open, FileAccess.Read))
             {
-                var mappingScores = await JsonSerializer.DeserializeAsync<IEnumerable<MappingScore>>(stream, StandardResolver.CamelCase);
-                return mappingScores;
+                return await JsonSerializer.DeserializeAsync<IEnumerable<MappingScore>>(stream, StandardResolver.CamelCase);
             }
         }
 

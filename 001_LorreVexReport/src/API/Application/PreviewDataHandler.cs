@@ -537,7 +537,7 @@ namespace LorreVex.Report.API.Application
                 return null;
             }
 
-            var convertedGeomPropertyResult = new PreviewData.GeomDiffResultProperty()
+            return new PreviewData.GeomDiffResultProperty()
             {
                 Feature = property.Feature,
                 MinDist = property.MinDist, // Measure
@@ -553,8 +553,6 @@ namespace LorreVex.Report.API.Application
                 NeighborEdgeEnfIds = property.NeighborEdgeEnfIds?.ToList(), // FeatureName
                 RelevantVolumeEnfIds = property.RelevantVolumeEnfIds?.ToList(), // FeatureName
             };
-
-            return convertedGeomPropertyResult;
         }
 
         /// <summary>
@@ -567,12 +565,10 @@ namespace LorreVex.Report.API.Application
                 return null;
             }
 
-            var convertedGeomPropertyResult = new PreviewData.GeomDiffResultCommonProperty()
+            return new PreviewData.GeomDiffResultCommonProperty()
             {
                 PolygonInfo = property.PolygonInfo,
             };
-
-            return convertedGeomPropertyResult;
         }
 
         /* Convert Brepattr Result Property only including information in Primary Properties */
@@ -583,14 +579,12 @@ namespace LorreVex.Report.API.Application
                 return null;
             }
 
-            var convertedBrepAttrProperty = new PreviewData.BrepAttrResultProperty()
+            return new PreviewData.BrepAttrResultProperty()
             {
                 Values = property.Values?.ToList(), // BrepAttrValue
                 BoundingBox = property.BoundingBox?.ToList(), // BRepInfo
                 RelatedEnfIds = property.RelatedEnfIds?.ToList(), // RelatedEnfIds
             };
-
-            return convertedBrepAttrProperty;
         }
         #endregion
 
@@ -1031,7 +1025,7 @@ namespace LorreVex.Report.API.Application
         ConfiguratorFile configuratorFile,
         ImportCache cache)
         {
-            var geomDiffResult = new GeomDiffResult(
+            return new GeomDiffResult(
                 configuratorFile: configuratorFile,
                 owner: cache.GetComponentPair(data.ComponentPairFirstEnfid),
                 diffType: data.GeomDiffType,
@@ -1040,8 +1034,6 @@ namespace LorreVex.Report.API.Application
                 secondProperty: CreateGeomDiffResultProperty(data.SecondProperty),
                 commonProperty: CreateGeomDiffResultCommonProperty(data.CommonProperty)
             );
-
-            return geomDiffResult;
         }
 
         private GeomDiffResultProperty CreateGeomDiffResultProperty(
@@ -1050,7 +1042,7 @@ namespace LorreVex.Report.API.Application
             if (data == null)
                 return null;
 
-            var geomDiffResultProperty = new GeomDiffResultProperty(
+            return new GeomDiffResultProperty(
                 feature: data.Feature,
                 minDist: data.MinDist,
                 maxDist: data.MaxDist,
@@ -1065,8 +1057,6 @@ namespace LorreVex.Report.API.Application
                 neighborEdgeEnfIds: data.NeighborEdgeEnfIds,
                 relevantVolumeEnfIds: data.RelevantVolumeEnfIds
                 );
-
-            return geomDiffResultProperty;
         }
 
         private GeomDiffResultCommonProperty CreateGeomDiffResultCommonProperty(PreviewData.GeomDiffResultCommonProperty data)
@@ -1074,11 +1064,9 @@ namespace LorreVex.Report.API.Application
             if (data == null)
                 return null;
 
-            var geomDiffResultCommonProperty = new GeomDiffResultCommonProperty(
+            return new GeomDiffResultCommonProperty(
                 polygonInfo: data.PolygonInfo
             );
-
-            return geomDiffResultCommonProperty;
         }
 
         private BrepAttrResult CreateBrepAttrResult(
@@ -1086,7 +1074,7 @@ namespace LorreVex.Report.API.Application
             ConfiguratorFile configuratorFile,
             ImportCache cache)
         {
-            var brepAttrResult = new BrepAttrResult(
+            return new BrepAttrResult(
                 configuratorFile: configuratorFile,
                 componentPair: cache.GetComponentPair(data.ComponentPairFirstEnfid),
                 brepAttrType: data.BrepAttrType,
@@ -1096,8 +1084,6 @@ namespace LorreVex.Report.API.Application
                 firstProperty: CreateBrepAttrResultProperty(data.FirstProperty),
                 seccondProperty: CreateBrepAttrResultProperty(data.SecondProperty)
             );
-
-            return brepAttrResult;
         }
 
         private BrepAttrResultProperty CreateBrepAttrResultProperty(
@@ -1106,13 +1092,11 @@ namespace LorreVex.Report.API.Application
             if (data == null)
                 return null;
 
-            var brepAttrResultProperty = new BrepAttrResultProperty(
+            return new BrepAttrResultProperty(
                 values: data.Values,
                 boundingBox: BoundingBox.ParseFromList(data.BoundingBox),
                 relatedEnfIds: data.RelatedEnfIds
                 );
-
-            return brepAttrResultProperty;
         }
 
         private GroupingResult CreateGroupingResult(PreviewData.GroupingResult data, ConfiguratorFile configuratorFile, ImportCache cache)

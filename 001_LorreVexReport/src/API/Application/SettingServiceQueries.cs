@@ -41,8 +41,7 @@ namespace LorreVex.Report.API.Application
             }
 
             using var stream = await response.Content.ReadAsStreamAsync();
-            var result = await Utf8Json.JsonSerializer.DeserializeAsync<DraftRevisionSet>(stream, StandardResolver.CamelCase);
-            return result;
+            return await Utf8Json.JsonSerializer.DeserializeAsync<DraftRevisionSet>(stream, StandardResolver.CamelCase);
         }
 
         /// <summary>
@@ -165,8 +164,7 @@ namespace LorreVex.Report.API.Application
             }
 
             using var stream = await response.Content.ReadAsStreamAsync();
-            var result = await Utf8Json.JsonSerializer.DeserializeAsync<IEnumerable<LogicSnippet>>(stream, StandardResolver.CamelCase);
-            return result;
+            return await Utf8Json.JsonSerializer.DeserializeAsync<IEnumerable<LogicSnippet>>(stream, StandardResolver.CamelCase);
         }
 
         /// <summary>
@@ -200,8 +198,7 @@ namespace LorreVex.Report.API.Application
                 // The reply is read with Newtonsoft.Json here, unlike the other calls, so its own
                 // default naming rules apply.
                 var body = await response.Content.ReadAsStringAsync();
-                var result = JsonConvert.DeserializeObject<ValidationConfiguration>(body);
-                return result;
+                return JsonConvert.DeserializeObject<ValidationConfiguration>(body);
             }
         }
     }

@@ -485,8 +485,7 @@ namespace LorreVex.Report.API.Controllers
         {
           await _settingServiceQueries.DownloadCustomizeUtility(settingServiceUrl, configurationId.Value, workFolder);
         }
-        var scores = await _mappingScoreHandler.GetElementMappingScores(configuratorFileId, firstElementId, secondElementId, validationSettingDraftRevision, workFolder, asfalisModuleFolder, settingServiceUrl);
-        return scores;
+        return await _mappingScoreHandler.GetElementMappingScores(configuratorFileId, firstElementId, secondElementId, validationSettingDraftRevision, workFolder, asfalisModuleFolder, settingServiceUrl);
       });
 
       if (result.Success)
@@ -518,8 +517,7 @@ namespace LorreVex.Report.API.Controllers
         {
           await _settingServiceQueries.DownloadCustomizeUtility(settingServiceUrl, configurationId.Value, workFolder);
         }
-        var scores = await _mappingScoreHandler.GetComponentMappingScores(configuratorFileId, firstComponentId, secondComponentId, validationSettingDraftRevision, workFolder, asfalisModuleFolder, settingServiceUrl);
-        return scores;
+        return await _mappingScoreHandler.GetComponentMappingScores(configuratorFileId, firstComponentId, secondComponentId, validationSettingDraftRevision, workFolder, asfalisModuleFolder, settingServiceUrl);
       });
 
       if (result.Success)

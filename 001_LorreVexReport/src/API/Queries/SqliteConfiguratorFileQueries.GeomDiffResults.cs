@@ -127,7 +127,7 @@ namespace LorreVex.Report.API.Queries
                     {
                         // The flat row's prefixed columns, firstProperty*, secondProperty* and
                         // commonProperty*, are regrouped here into three nested property objects.
-                        GeomDiffResult result = new()
+                        return new GeomDiffResult()
                         {
                             GeomDiffResultId = x.GeomDiffResultId,
                             GeomDiffType = x.GeomDiffType,
@@ -171,8 +171,6 @@ namespace LorreVex.Report.API.Queries
                                 PolygonInfo = x.commonPropertyPolygonInfo
                             }
                         };
-
-                        return result;
                     });
             }
         }

@@ -54,8 +54,7 @@ namespace LorreVex.Report.API.Queries
             });
 
             // The projection is lazy: mapping runs when the caller enumerates the result.
-            IEnumerable<InstanceCompareResult> result = 
-                ((IEnumerable<dynamic>)dynamicResults)
+            return ((IEnumerable<dynamic>)dynamicResults)
                 .Select(x => new InstanceCompareResult()
                 {
                     Result = GetCompareResultName((int?)x.Result),
@@ -67,8 +66,6 @@ namespace LorreVex.Report.API.Queries
                     FirstOwnerInstanceId = x.FirstOwnerInstanceId,
                     SecondOwnerInstanceId = x.SecondOwnerInstanceId,
                 });
-
-            return result;
         }
 
         /// <summary>

@@ -11,8 +11,7 @@ public partial class SqliteConfiguratorFileQueries: IConfiguratorFileQueries
     /// </summary>
     private static List<string> deserializeToStringList(string? value)
     {
-        var list = SerializeFuncs.StringArrayFrom(value);
-        return list;
+        return SerializeFuncs.StringArrayFrom(value);
     }
 
     /// <summary>
@@ -20,7 +19,6 @@ public partial class SqliteConfiguratorFileQueries: IConfiguratorFileQueries
     /// </summary>
     private static List<double> deserializeToDoubleList(string? value)
     {
-        var list = SerializeFuncs.DoubleArrayFrom(value);
-        return list;
+        return SerializeFuncs.DoubleArrayFrom(value);
     }
 }
