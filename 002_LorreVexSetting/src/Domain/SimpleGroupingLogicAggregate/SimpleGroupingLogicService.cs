@@ -17,29 +17,21 @@ public class SimpleGroupingLogicService
 
     public async Task<Logic> GroupingLogic(SimpleGroupingLogic simpleLogic)
     {
-        var logic = await _logicRepository.GetAsync(simpleLogic.GroupingLogicId);
-
-        return logic;
+        return await _logicRepository.GetAsync(simpleLogic.GroupingLogicId);
     }
 
     public async Task<Logic> GroupingComparingLogic(SimpleGroupingLogic simpleLogic)
     {
-        var logic = await _logicRepository.GetAsync(simpleLogic.GroupingComparingLogicId);
-
-        return logic;
+        return await _logicRepository.GetAsync(simpleLogic.GroupingComparingLogicId);
     }
 
     public async Task<Logic> SortLogicForFirstModel(SimpleGroupingLogic simpleLogic)
     {
-        var logic = await _logicRepository.GetAsync(simpleLogic.SortLogicIdForFirstModel);
-
-        return logic;
+        return await _logicRepository.GetAsync(simpleLogic.SortLogicIdForFirstModel);
     }
 
     public async Task<Logic> SortLogicForSecondModel(SimpleGroupingLogic simpleLogic)
     {
-        var logic = await _logicRepository.GetAsync(simpleLogic.SortLogicIdForSecondModel);
-
-        return logic;
+        return await _logicRepository.GetAsync(simpleLogic.SortLogicIdForSecondModel);
     }
 }

@@ -49,8 +49,7 @@ public class ElementTypeRepository : IElementTypeRepository
 
     public async Task<IEnumerable<ElementType>> GetAll()
     {
-        var list = await _context.ElementTypes.ToListAsync();
-        return list;
+        return await _context.ElementTypes.ToListAsync();
     }
 
     public void Clear()

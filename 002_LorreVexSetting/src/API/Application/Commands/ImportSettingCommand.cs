@@ -92,7 +92,7 @@ public class ImportSettingCommandHandler
                     {
                         using (var parameterFile = parameterFileEntry?.Open())
                         {
-                            var configuration = await ImportSettingFiles(
+                            return await ImportSettingFiles(
                                 _configurationRepository,
                                 customizeTable,
                                 customizeUtility,
@@ -102,8 +102,6 @@ public class ImportSettingCommandHandler
                                 _parameterFileHandler,
                                 request.Name,
                                 request.Comment);
-
-                            return configuration;
                         }
                     }
                 }

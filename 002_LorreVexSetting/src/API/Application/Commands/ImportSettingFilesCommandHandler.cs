@@ -41,7 +41,7 @@ namespace LorreVex.Setting.API.Application.Commands
             {
                 // Customize utility and its handler are passed as null, so the shared import routine
                 // must accept their absence for this command.
-                var setting = await ImportSettingCommandHandler.ImportSettingFiles(
+                return await ImportSettingCommandHandler.ImportSettingFiles(
                     _configurationRepository,
                     customizeTable: request.CustomizeTable,
                     customizeUtility: null,
@@ -51,7 +51,6 @@ namespace LorreVex.Setting.API.Application.Commands
                     parameterFileHandler: _parameterFileHandler,
                     name: request.Name,
                     comment: request.Comment);
-                return setting;
             }
             catch (Exception ex)
             {
